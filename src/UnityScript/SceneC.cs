@@ -1,0 +1,454 @@
+using UnityEngine;
+using Boo.Lang.Runtime;
+using System.Collections;
+
+[System.Serializable]
+public class SceneC : MonoBehaviour
+{
+    [System.NonSerialized]
+    public static SceneC script;
+    public AudioSource BGAudio;
+    public TextMesh scoreT;
+    public TextMesh rateT;
+    public GameObject finishRoot;
+    private float keyV;
+    public MeshRenderer loading;
+    private bool quitOn;
+    private float keepThisY;
+    
+    private float racePointSpeed;
+    
+    private float graPower = -9.81f;
+    private float fps;
+    private Rect fpsR = RECT.ini(new Rect(0, 0.8f, 0.1f, 0.1f));
+    private Rect UseAccRec = RECT.ini(new Rect(0, 0.9f, 1, 0.1f));
+    private Rect keyVRect = RECT.ini(new Rect(0, 0.9f, 1, 0.1f));
+    private GUIStyle nullS = new GUIStyle();
+    private Rect menuDockR;
+    private Rect menuHideR = RECT.ini(new Rect(0, 0.8875f, 1, 1));
+    private Rect ruleDockR;
+    private Rect ruleShowR = RECT.ini(new Rect(0, 0, 1, 0.1666666f));
+    private bool showMenuGUI;
+    private Rect editorR = RECT.ini(new Rect(0.665625f, 0.175f, 0.20625f, 0.06666667f));
+    private Rect penguinR = RECT.ini(new Rect(0.040625f, 0, 0.921875f, 0.1f));
+    public GUIStyle raceLineS;
+    private Rect raceLineR = RECT.ini(new Rect(0.05f, 0.0125f, 0.9f, 0.1f));
+    private Rect racePointR = RECT.ini(new Rect(0.838f, 0.028f, 0.1f, 0.06666666f));
+    public GUIStyle racePointS;
+    private float racePointX;
+    private float raceLineWidth;
+    private int menuSpeed = Screen.height * 2;
+    private Rect menuShowR = RECT.ini(new Rect(0, 0.698f, 1, 1));
+    public GUIStyle pauseBS;
+    private Rect pauseBR = RECT.ini(new Rect(0.4f, 0f, 0.2f, 0.1333333f));
+    public GUIStyle returnBS;
+    public GUIStyle musicBS;
+    private Rect musicBR = RECT.ini(new Rect(0.06f, 0.168f, 0.15f, 0.1f));
+    public GUIStyle iceTexBS;
+    private Rect iceTexBR = RECT.ini(new Rect(0.3f, 0.168f, 0.15f, 0.1f));
+    public GUIStyle backToMenuS;
+    private Rect backToMenuR = RECT.ini(new Rect(0.56f, 0.168f, 0.15f, 0.1f));
+    public GUIStyle restartMenuS;
+    private Rect restartMenuR = RECT.ini(new Rect(0.828125f, 0.168f, 0.15f, 0.1f));
+    public GUIStyle musicOffBS;
+    public GUIStyle menuGS;
+    private Rect menuGR = RECT.ini(new Rect(0, 0.08333334f, 1, 0.225f));
+    public GUIStyle restartGameS;
+    private Rect restartGameR = RECT.ini(new Rect(0.048f, 0.038f, 0.08125f, 0.05416667f));
+    public GUIStyle showGridS;
+    private Rect showGridR = RECT.ini(new Rect(0.884375f, 0.038f, 0.08125f, 0.05416667f));
+    public GUIStyle showGridOffS;
+    public GameObject helpRoot;
+    public MeshRenderer mask;
+    public Material lightMask;
+    public Material normalMask;
+    //Use For Restart
+    private double restartTime;
+    private Vector3 keepUserGravity;
+    private bool pauseAnimaOn;
+    private bool setMon;
+    private bool CITon;
+
+    public virtual void refreshShow(string score, string rate)
+    {
+        scoreT.text = score;
+        rateT.text = RuntimeServices.op_Addition(rate, "%");
+    }
+    
+    public virtual void OnEnable()
+    {
+        data.Player.finishRoot = finishRoot;
+        data.Player.scorePos = scoreT.transform;
+    }
+    
+    public virtual IEnumerator Start()
+    {
+        if (1f * Screen.width / Screen.height != 1.3333334f)
+        {
+            float num2;
+            float num3 = num2 = 6f * Screen.width / (2f * Screen.height);
+            Vector3 vector;
+            Vector3 vector2 = vector = mask.transform.localScale;
+            float num4;
+            vector2.x = num4 = num2;
+            Vector3 vector3;
+            mask.transform.localScale = vector3 = vector2;
+        }
+        racePointX = racePointR.x;
+        raceLineWidth = raceLineR.width * 0.856f;
+        loading.gameObject.active = false;
+        if (data.Player.option.music == false) BGAudio.Stop(); else BGAudio.Play();
+        StartCoroutine_Auto(helpShow(true));
+        data.Player.option.pause = false;
+        script = ((SceneC)GetComponent("SceneC"));
+        StartCoroutine_Auto(sceneStartSetup());
+        Color setColor = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+        while (setColor.a > 0)
+        {
+            setColor.a = setColor.a - 0.68f * Time.deltaTime;
+            mask.materials[1].SetColor("_TintColor", setColor);
+            yield return new WaitForEndOfFrame();
+        }
+        mask.materials = new Material[]{normalMask};
+    }
+    
+    public virtual IEnumerator Quit()
+    {
+        if (quitOn == true) yield break;
+        quitOn = true;
+        loading.gameObject.active = true;
+        data.Player.option.pause = true;
+        pauseGame();
+        while (data.Player.option.pause == true) yield return new WaitForEndOfFrame();
+        showMenuGUI = false;
+        mask.materials = new Material[]{normalMask, lightMask};
+        Color setColor = new Color(1, 1, 1, 0);
+        while (setColor.a < 1)
+        {
+            setColor.a = setColor.a + 3.8f * Time.deltaTime;
+            mask.materials[1].SetColor("_TintColor", setColor);
+            loading.material.SetColor("_Color", new Color(0.5f, 0.5f, 0.5f, setColor.a));
+            yield return new WaitForEndOfFrame();
+        }
+        Application.LoadLevel("Menu");
+        quitOn = false;
+    }
+    
+    public virtual IEnumerator sceneStartSetup()
+    {
+        menuDockR = menuHideR;
+        Acc.fixAngle = Acc.nowAngle;
+        data.Player.option.pause = false;
+        yield return new WaitForEndOfFrame();
+        LM.script.switchGrid(data.Player.option.gridSwitch);
+    }
+    
+    public virtual void OnApplicationPause()
+    {
+        if (data.Player.option.music == true & data.Player.option.editor == false) BGAudio.Play();
+        if (data.Player.option.onTheWay == true) StartCoroutine_Auto(pauseGame(true));
+    }
+    
+    public virtual void FixedUpdate()
+    {
+        float num = Acc.getToward();
+        Physics.gravity = new Vector3(-Mathf.Sin(num) * graPower, Mathf.Cos(num) * graPower, 0);
+        if (Input.GetKeyDown(KeyCode.Escape)) Application.Quit();
+    }
+    
+    public virtual void OnGUI()
+    {
+        if (showMenuGUI == true)
+        {
+            GUI.Window(0, ruleDockR, id => showRule(), "", nullS);
+            GUI.Window(1, menuDockR, id => showMenu(), "", nullS);
+        }
+        if (EditorC.on == true) if (data.Player.option.editor == false)
+        {
+            if (GUI.Button(editorR, "Editor"))
+            {
+                data.Player.option.gameOver = false;
+                Application.LoadLevel("Editor");
+            }
+        }
+    else if (GUI.Button(editorR, "Play")) EditorC.script.StartCoroutine_Auto(EditorC.script.play());
+    }
+    
+    public virtual void showRule()
+    {
+        GUI.Box(raceLineR, "", raceLineS);
+        GUI.Box(racePointR, "", racePointS);
+        if (LM.itemsRoot != null == true && data.Player.option.onTheWay == true) racePointR.x = racePointX + (LM.itemsRoot.transform.position.z - keepThisY) * racePointSpeed;
+    }
+    
+    public virtual void showMenu()
+    {
+        GUI.Box(menuGR, "", menuGS);
+        if (GUI.Button(pauseBR, "", data.Player.option.pause == false ? pauseBS : returnBS)) pauseGame();
+        if (data.Player.option.pause == true)
+        {
+            if (GUI.Button(musicBR, "", data.Player.option.music == false ? musicOffBS : musicBS)) StartCoroutine_Auto(setMusic());
+            if (GUI.Button(iceTexBR, "", iceTexBS)) StartCoroutine_Auto(changeIceTex());
+            if (GUI.Button(backToMenuR, "", backToMenuS)) StartCoroutine_Auto(Quit());
+            if (GUI.Button(restartMenuR, "", restartMenuS)) StartCoroutine_Auto(gameRestart());
+        }
+    else
+        {
+            if (GUI.Button(restartGameR, "", restartGameS)) StartCoroutine_Auto(gameRestart());
+            if (GUI.Button(showGridR, "", data.Player.option.gridSwitch == false ? showGridOffS : showGridS)) switchGrid();
+        }
+    }
+    
+    public virtual IEnumerator menuAppear()
+    {
+        StartCoroutine_Auto(helpShow(false));
+        showMenuGUI = data.Player.option.onTheWay = true;
+        racePointSpeed = 1f / data.Player.level.lapLen * raceLineWidth;
+        keepThisY = LM.itemsRoot.transform.position.z;
+        var num = Screen.height * 0.3f;
+        ruleDockR = ruleShowR;
+        ruleDockR.y = ruleDockR.y - 0.2f * Screen.height;
+        menuDockR = menuHideR;
+        menuDockR.y = menuDockR.y + 0.2f * Screen.height;
+        while (ruleDockR.y < 0)
+        {
+            yield return new WaitForEndOfFrame();
+            var movespeed = num * Time.deltaTime;
+            ruleDockR.y = ruleDockR.y + movespeed;
+            menuDockR.y = menuDockR.y - movespeed;
+        }
+        ruleDockR = ruleShowR;
+        menuDockR = menuHideR;
+        data.script.AdMobShow(false, false);
+    }
+    
+    public virtual IEnumerator menuDisappear()
+    {
+        data.script.AdMobShow(true, false);
+        data.Player.option.onTheWay = false;
+        var num = Screen.height * 0.3f;
+        var num2 = -0.2f * Screen.height;
+        while (ruleDockR.y > num2)
+        {
+            var movespeed = num * Time.deltaTime;
+            ruleDockR.y = ruleDockR.y - movespeed;
+            menuDockR.y = menuDockR.y + movespeed;
+            yield return new WaitForEndOfFrame();
+        }
+        showMenuGUI = false;
+    }
+    
+    public virtual IEnumerator helpShow(bool show)
+    {
+        var movement = Screen.height * 0.0168f;
+        if (show == false)
+        {
+            yield return new WaitForSeconds(2);
+            if (data.Player.option.onTheWay == true)
+            {
+                float num7;
+                Vector3 vector;
+                float num8;
+                Vector3 vector2;
+                while (helpRoot.transform.localPosition.y < 5)
+                {
+                    yield return new WaitForEndOfFrame();
+                    float num = num7 = helpRoot.transform.localPosition.y + movement * Time.deltaTime;
+                    Vector3 vector3 = vector = helpRoot.transform.localPosition;
+                    vector3.y = num8 = num;
+                    helpRoot.transform.localPosition = vector2 = vector3;
+                }
+                int num2;
+                int num3 = num2 = 5;
+                Vector3 vector4;
+                Vector3 vector5 = vector4 = helpRoot.transform.localPosition;
+                float num9;
+                vector5.y = num9 = num3;
+                Vector3 vector6;
+                helpRoot.transform.localPosition = vector6 = vector5;
+                helpRoot.SetActiveRecursively(false);
+            }
+        }
+    else
+        {
+            helpRoot.SetActiveRecursively(false);
+            helpRoot.SetActiveRecursively(true);
+            while (helpRoot.transform.localPosition.y > 0)
+            {
+                yield return new WaitForEndOfFrame();
+                float num4;
+                Vector3 vector7;
+                float num5;
+                Vector3 vector8;
+                float num6 = num4 = helpRoot.transform.localPosition.y - movement * Time.deltaTime;
+                Vector3 vector9 = vector7 = helpRoot.transform.localPosition;
+                vector9.y = num5 = num6;
+                helpRoot.transform.localPosition = vector8 = vector9;
+            }
+            int num10;
+            int num11 = num10 = 0;
+            Vector3 vector10;
+            Vector3 vector11 = vector10 = helpRoot.transform.localPosition;
+            float num12;
+            vector11.y = num12 = num11;
+            Vector3 vector12;
+            helpRoot.transform.localPosition = vector12 = vector11;
+        }
+    }
+    
+    public virtual IEnumerator gameRestart()
+    {
+        if (data.Player.option.music == true) BGAudio.Play();
+        StartCoroutine_Auto(helpShow(true));
+        data.Player.option.onTheWay = false;
+        restartTime = Time.time;
+        var callTc = restartTime;
+        showMenuGUI = false;
+        racePointR.x = racePointX;
+        refreshShow("0", "0");
+        LM.script.makeLevel();
+        StartCoroutine_Auto(pauseGame(false));
+        data.Player.transform.gameObject.SetActiveRecursively(true);
+        PlayerC.script.StartCoroutine_Auto(PlayerC.script.resetPlayer());
+        mask.materials = new Material[]{normalMask, lightMask};
+        Color setColor = new Color(0.5f, 0.5f, 0.5f, 0);
+        while (setColor.a < 0.58f)
+        {
+            if (callTc != restartTime) yield break;
+            setColor.a = setColor.a + 3.8f * Time.deltaTime;
+            mask.materials[1].SetColor("_TintColor", setColor);
+            yield return new WaitForEndOfFrame();
+        }
+        while (setColor.a > 0)
+        {
+            if (callTc != restartTime) yield break;
+            setColor.a = setColor.a - 3.8f * Time.deltaTime;
+            mask.materials[1].SetColor("_TintColor", setColor);
+            yield return new WaitForEndOfFrame();
+        }
+        mask.materials = new Material[]{normalMask};
+    }
+    
+    public virtual void pauseGame()
+    {
+        if (data.Player.option.pause == true)
+        {
+            Sounds.script.play("menuClose", transform.position);
+            StartCoroutine_Auto(pauseGame(false));
+        }
+    else
+        {
+            Sounds.script.play("menuOpen", transform.position);
+            StartCoroutine_Auto(pauseGame(true));
+        }
+    }
+    
+    public virtual IEnumerator pauseGame(bool state)
+    {
+        if (pauseAnimaOn == true) yield break;
+        pauseAnimaOn = true;
+        if (state == true)
+        {
+            data.script.AdMobShow(true, false);
+            data.Player.option.pause = state;
+            keepUserGravity = data.Player.transform.rigidbody.velocity;
+            data.Player.transform.rigidbody.isKinematic = true;
+            while (data.Player.option.pause == true && menuDockR.y > menuShowR.y)
+            {
+                yield return new WaitForEndOfFrame();
+                menuDockR.y = menuDockR.y - menuSpeed * Time.deltaTime;
+            }
+            menuDockR = menuShowR;
+        }
+    else
+        {
+            while (menuDockR.y < menuHideR.y)
+            {
+                menuDockR.y = menuDockR.y + menuSpeed * Time.deltaTime;
+                yield return new WaitForEndOfFrame();
+            }
+            data.script.AdMobShow(false, false);
+            menuDockR = menuHideR;
+            data.Player.transform.rigidbody.isKinematic = false;
+            data.Player.transform.rigidbody.velocity = keepUserGravity;
+            data.Player.option.pause = state;
+        }
+        pauseAnimaOn = false;
+    }
+    
+    public virtual IEnumerator setMusic()
+    {
+        if (setMon == false)
+        {
+            setMon = true;
+            var keepRect = musicBR;
+            var num = keepRect.y - 0.05f * Screen.height;
+            while (musicBR.y > num)
+            {
+                musicBR.y = musicBR.y - Time.deltaTime * Screen.height;
+                yield return new WaitForEndOfFrame();
+            }
+            while (musicBR.y < keepRect.y)
+            {
+                yield return new WaitForEndOfFrame();
+                musicBR.y = musicBR.y + Time.deltaTime * Screen.height;
+            }
+            musicBR = keepRect;
+            if (data.Player.option.music == true)
+            {
+                data.Player.option.music = false;
+                BGAudio.Stop();
+            }
+        else
+            {
+                data.Player.option.music = true;
+                BGAudio.Play();
+            }
+            setMon = false;
+            Game.save();
+        }
+    }
+    
+    public virtual void switchGrid()
+    {
+        if (data.Player.option.gridSwitch == true)
+        {
+            data.Player.option.gridSwitch = false;
+        }
+    else
+        {
+            data.Player.option.gridSwitch = true;
+        }
+        LM.script.switchGrid(data.Player.option.gridSwitch);
+        Game.save();
+    }
+    
+    public virtual IEnumerator changeIceTex()
+    {
+        if (CITon == false)
+        {
+            CITon = true;
+            var keepRect = iceTexBR;
+            var num = keepRect.y - 0.05f * Screen.height;
+            while (iceTexBR.y > num)
+            {
+                iceTexBR.y = iceTexBR.y - Time.deltaTime * Screen.height;
+                yield return new WaitForEndOfFrame();
+            }
+            while (iceTexBR.y < keepRect.y)
+            {
+                yield return new WaitForEndOfFrame();
+                iceTexBR.y = iceTexBR.y + Time.deltaTime * Screen.height;
+            }
+            iceTexBR = keepRect;
+            LM.script.changeIceTex();
+            CITon = false;
+            Game.save();
+        }
+    }
+    
+    public virtual void fixPlayerPos()
+    {
+        data.Player.transform.rigidbody.AddForce(-Physics.gravity);
+    }
+}

@@ -1,0 +1,201 @@
+[System.Serializable]
+public class Combo : UnityEngine.MonoBehaviour
+{
+ [System.NonSerialized]
+ public static  Combo script;
+ 
+ public UnityEngine.GameObject combo;
+ public UnityEngine.TextMesh comboNowT;
+
+
+ public UnityEngine.GameObject root;
+ public UnityEngine.SkinnedMeshRenderer comboM;
+
+ public UnityEngine.Transform R;
+
+
+
+ public UnityEngine.GameObject bubble;
+ public UnityEngine.TextMesh bubbleT;
+ 
+
+
+ private UnityEngine.Color setColor = new UnityEngine.Color(1,1,1,1);
+ 
+ private double activeTime;
+ 
+ private  float hideTime;
+
+private int keepCombo10;
+
+private int keepCombo50;
+
+
+ public virtual void OnEnable()
+{
+
+
+script = ((Combo)( this.GetComponent("Combo") ));
+   
+   hideTime = root.animation["start"].length;
+  
+
+}
+
+
+
+
+ public virtual  System.Collections.IEnumerator show(UnityEngine.Vector3 pos, float rot)
+{
+		data.Player.game.combo++;
+		
+		if (data.Player.game.combo <= 9)
+		{
+		}
+		else
+		{
+			
+			this.activeTime = UnityEngine.Time.time;
+            double keepTime=this.activeTime;
+
+			if (data.Player.game.maxCombo < data.Player.game.combo)
+			{
+				this.setColor  = new UnityEngine.Color(1,1,1,1);
+				data.Player.game.maxCombo = data.Player.game.combo;
+			}
+			else
+		    {
+			   this.setColor  = new UnityEngine.Color(1,1,0.6f,1);
+			}
+			
+
+			this.comboNowT.text = data.Player.game.combo.ToString();
+
+		
+
+         int am =(int)  UnityEngine.Mathf.Floor( (float) (data.Player.game.combo/10));
+
+        if (am != this.keepCombo10)
+        {
+         this.keepCombo10=am;
+          Sounds.script.play("combo10", data.Player.transform.position);
+          
+        
+         
+         int ap =(int)  UnityEngine.Mathf.Floor((float) (data.Player.game.combo/50));
+         if (ap != this.keepCombo50)
+         {
+            this.keepCombo50=ap;
+            if (ap != 0)
+            {
+            
+            this.bubbleT.text=this.comboNowT.text;
+            Sounds.script.play("combo50", data.Player.transform.position);
+                this.bubble.animation.Play();
+            
+            }
+         
+         
+         }
+
+        }
+
+         
+         this.transform.position = pos;
+         float a;
+         float b;
+         UnityEngine.Vector3 d;
+         float e;
+         float f;
+         UnityEngine.Vector3 g;
+         UnityEngine.Vector3 h;
+         UnityEngine.Vector3 m;
+         float r;
+         UnityEngine.Vector3 w;
+         float x;
+         float y;
+         UnityEngine.Vector3 z;
+         
+         
+         float az ;
+		 UnityEngine.Vector3 bx;
+         a = rot + UnityEngine.Random.Range(-30, 30);
+         
+         b =a;
+         d = this.transform.eulerAngles;
+         
+          d.z = e = b;
+          this.transform.eulerAngles = g = d;
+		
+        f= ( UnityScript.Lang.Extensions.get_length(this.comboNowT.text)) * 0.36f;
+         h = this.R.localPosition;
+         m = h;
+         m.x = r=f;
+         this.R.localPosition = w = m;
+		
+		x= 0.228f - (this.R.localPosition.x*0.38f);
+         z = this.root.transform.localPosition;
+          
+           y =x;
+           z.x = az =y;
+           bx = z;
+           this.root.transform.localPosition = bx;
+
+         
+         this.root.animation.Play("start");
+
+		
+		
+		this.combo.renderer.material.SetColor("_Color",this.setColor);
+         
+		 this.comboM.material.SetColor("_Color", new UnityEngine.Color(0.5f,0.5f,0.5f,1));
+			
+yield return new UnityEngine.WaitForSeconds(hideTime);
+		
+		if (keepTime == this.activeTime)
+		{
+			this.StartCoroutine_Auto(this.hide());
+		}
+		
+	    }
+		
+}
+
+
+
+ public virtual  System.Collections.IEnumerator hide()
+{
+
+  this.activeTime = UnityEngine.Time.time;
+  double keepTime=this.activeTime;
+  
+  setColor = combo.renderer.material.GetColor("_Color");
+
+  while (setColor.a > 0)
+  {
+      
+      if (keepTime != this.activeTime)
+      {
+          yield break;
+      
+      }
+	  
+	  yield return new UnityEngine.WaitForEndOfFrame();
+
+      setColor.a = setColor.a - ( 2 * UnityEngine.Time.deltaTime);
+	  
+	  
+      this.combo.renderer.material.SetColor("_Color", this.setColor);
+      this.comboM.material.SetColor("_Color", new UnityEngine.Color(0.5f,0.5f,0.5f,setColor.a));
+  
+   }
+
+   	 if (keepTime == this.activeTime)
+	 {
+	 	
+		this.transform.position = UnityEngine.Vector3.zero;
+	 }
+ 
+}
+
+}

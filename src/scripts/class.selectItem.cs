@@ -1,0 +1,7 @@
+[System.Serializable]
+public class selectItem
+{
+ public UnityEngine.GameObject obj;
+ public UnityEngine.Material[] mat;
+ 
+ }
