@@ -626,9 +626,3 @@ public class EditorC : MonoBehaviour {
 		return allData;
 	}
 }
-
-
-public class selectItem {
-	public GameObject obj;
-	public Material[] mat;
-}
