@@ -132,6 +132,6 @@ namespace UnityEngine
 
 	public class CharacterController : Collider
 	{
-		public void Move(Vector3 motion) { transform.position += motion; }
+		public void Move(Vector3 motion) { Physics.Move(this, motion); }
 	}
 }

@@ -40,6 +40,7 @@ namespace UnityEngine
 		internal List<Component> components = new List<Component>();
 		internal bool activeSelf = true, asset;
 		public string tag = "Untagged";
+		public int layer; // 2: Ignore Raycast
 		public Transform transform { get; }
 
 		public GameObject(string name)
