@@ -62,7 +62,7 @@ public class EditorC : MonoBehaviour {
 		
 		yield return new WaitForEndOfFrame();
 		profabs = LM.script.getItems();
-		lastMapName = mapName = data.Units[data.Player.level.id].name;
+		openMapName = lastMapName = mapName = data.Units[data.Player.level.id].name;
 		while (!LM.script) {
 			yield return new WaitForEndOfFrame();
 		}
@@ -528,6 +528,7 @@ public class EditorC : MonoBehaviour {
 	}
 	
 	public void loadFile() {
+		lastMapName = mapName;
 		allSL = new Array();
 		lastSelect = null;
 		int i = 0;
