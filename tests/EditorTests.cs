@@ -1,0 +1,120 @@
+// The Editor scene's jobs (E1-E6 in JOBS.md), played with typed commands; units are saved in the fixture's folder.
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class EditorTests : Play
+{
+	string Unit(string name) => Path.Combine(dir, "Resources", "Units", name + ".txt");
+	string Pieces() => Do("show").Split("pieces: ")[1].Split('\n')[0];
+	static bool Shown(string text) => GUI.controls.Exists(c => c.text.StartsWith(text));
+	static float RootZ => LM.itemsRoot.transform.position.z;
+
+	[Fact]
+	public void E1_arrows_browse_units_and_months_and_Load_opens_a_typed_name()
+	{
+		Start(); OpenEditor();
+		Assert.Equal("coin 6", Pieces());
+		Do("click >");
+		Assert.True(Shown("1.02"));
+		Assert.Equal("coin 6, frog 1, helmet 1, tree 1", Pieces());
+		Do("click > 2");
+		Assert.True(Shown("2.02"));
+		Assert.Equal("coin 6, spring 1, wing 1", Pieces());
+		Do("click 2.02", "type 1.01", "click Load");
+		Assert.Equal("coin 6", Pieces());
+	}
+
+	[Fact]
+	public void E1_Load_of_an_empty_or_unknown_name_keeps_the_course()
+	{
+		Start(); OpenEditor();
+		Do("click >", "click 1.02", "type", "click Load");
+		Assert.Equal("coin 6, frog 1, helmet 1, tree 1", Pieces());
+		Do("type 9.99", "click Load");
+		Assert.Equal("coin 6, frog 1, helmet 1, tree 1", Pieces());
+	}
+
+	[Fact]
+	public void E2_a_piece_from_the_list_and_End_puts_it_again()
+	{
+		Start(); OpenEditor();
+		Do("wait 3", "key Escape", "click Clear", "click tree");
+		Assert.Equal("tree 1", Pieces());
+		Do("key End"); // copies the selection
+		Assert.Equal("tree 2", Pieces());
+		Do("key Escape", "key End"); // nothing selected: the last piece again
+		Assert.Equal("tree 3", Pieces());
+	}
+
+	[Fact]
+	public void E3_click_selects_arrows_raise_drag_moves_and_Delete_removes()
+	{
+		Start(); OpenEditor();
+		Do("wait 3", "key Escape", "tap coin");
+		Assert.True(Shown("Pos >6.00"));
+		Do("key UpArrow", "press Mouse0", "drag 0 2.2", "release Mouse0");
+		Assert.True(Shown("Pos >8.00"), "moved 2.2 and snapped to 8");
+		Assert.True(Engine.objects.Exists(g => g.name == "coin" && g.transform.localPosition.y == -3f), "raised 0.5");
+		Do("key Delete");
+		Assert.Equal("coin 5", Pieces());
+	}
+
+	[Fact]
+	public void E4_save_writes_the_unit_file()
+	{
+		Start(); OpenEditor();
+		Do("wait 3", "key Escape", "click Clear", "click coin", "click Save");
+		string[] lines = File.ReadAllLines(Unit("1.01"));
+		Assert.Single(lines);
+		Assert.Equal("0", lines[0].Split(' ')[1]);
+	}
+
+	[Fact]
+	public void E4_Replace_refuses_a_name_that_exists_and_else_renames_the_file()
+	{
+		Start(); OpenEditor();
+		string one = File.ReadAllText(Unit("1.01")), two = File.ReadAllText(Unit("1.02"));
+		Do("click 1.01", "type 1.02", "click Replace");
+		Assert.Equal(two, File.ReadAllText(Unit("1.02")));
+		Assert.True(File.Exists(Unit("1.01")));
+		Do("type 1.09", "click Replace");
+		Assert.Equal(one, File.ReadAllText(Unit("1.09")));
+		Assert.False(File.Exists(Unit("1.01")), "the old file is deleted");
+	}
+
+	[Fact]
+	public void E4_Delete_removes_the_unit_file_and_shows_the_one_before()
+	{
+		Start(); OpenEditor();
+		Do("press LeftCommand", "key Delete", "release LeftCommand");
+		Assert.False(File.Exists(Unit("1.01")));
+		Assert.True(Shown("2.03"));
+	}
+
+	[Fact]
+	public void E5_Play_runs_the_unit_and_Editor_goes_back()
+	{
+		Start(); OpenEditor();
+		Do("click >");
+		Assert.Contains("scene: Game", Do("click Play", "wait 2"));
+		Assert.Contains("tree", Pieces());
+		Assert.Contains("scene: Editor", Do("click Editor"));
+		Assert.True(Shown("1.02"));
+	}
+
+	[Fact]
+	public void E6_Esc_pauses_and_a_vertical_drag_moves_the_view()
+	{
+		Start(); OpenEditor();
+		Do("key Escape");
+		Assert.True(Shown("Pause"));
+		float z = RootZ;
+		Do("wait 1");
+		Assert.Equal(z, RootZ);
+		Do("press Mouse0", "drag 0 3", "release Mouse0");
+		Assert.Equal(z - 3, RootZ, 3);
+		Do("key Escape");
+		Assert.True(Shown("Play") && RootZ < z - 3.5f);
+	}
+}
