@@ -42,7 +42,7 @@ public class MenuTests : Play
 	public void M3_a_month_shows_its_days_and_a_tap_on_a_day_tells_it()
 	{
 		Start();
-		string days = Do("tap Game", "tap Game", "tap Level", "tap Level");
+		string days = Do("tap Game", "tap Game", "tap Level");
 		Assert.Contains("day: 1", days);
 		Assert.Equal(2, Count(days, "back: locked"));
 		Assert.Contains("helpText: Start challenging this level.", Do("tap Day 1"));
@@ -53,7 +53,7 @@ public class MenuTests : Play
 	public void M3_M4_a_locked_day_refuses_to_start()
 	{
 		Start();
-		Do("tap Game", "tap Game", "tap Level", "tap Level");
+		Do("tap Game", "tap Game", "tap Level");
 		Assert.Contains("helpText: You can not play this level now!", Do("tap Day 2"));
 		Do("tap Day 2", "wait 2");
 		Assert.Equal("Menu", Engine.scene);
@@ -63,7 +63,7 @@ public class MenuTests : Play
 	public void M3_M4_a_record_tells_the_day_and_opens_the_next()
 	{
 		Start(Record);
-		string days = Do("tap Game", "tap Game", "tap Level", "tap Level");
+		string days = Do("tap Game", "tap Game", "tap Level");
 		Assert.Contains("day: 2", days);
 		Assert.Contains("Times: 1", days);
 		Assert.Equal(1, Count(days, "back: locked"));
