@@ -48,7 +48,7 @@ public abstract class Play : IDisposable
 	}
 
 	// from the Menu into the Game scene on the first open day of month 1 (or the Editor's Game)
-	protected string OpenDay(int n = 1) => Do("tap Game", "tap Game", "tap Level", "tap Day " + n, "tap Day " + n);
+	protected string OpenDay(int n = 1) => Do("tap Game", "tap Game", "tap Level", "wait 1", "tap Day " + n, "tap Day " + n);
 	protected string OpenEditor() => Do("tap Option", "tap Option", "tap Editor", "tap Editor");
 
 	protected static Player P => data.Player;
