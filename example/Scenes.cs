@@ -391,9 +391,8 @@ public class Host
 			case "type": GUI.Type(arg); Engine.Frame(); break;
 			case "wait": Engine.Run(F(a, 0)); return Changes();
 			case "show": Say(Show()); return report.ToString();
-			case "find": Find(arg); return report.ToString();
 			case "quit": Quit = true; return report.ToString();
-			default: Say("commands: tap [NAME [N]], slide DX, click TEXT [N], key KEY, press KEY, release KEY, drag DX DY, tilt DEG, type TEXT, wait S, show, find NAME, quit"); return report.ToString();
+			default: Say("commands: tap [NAME [N]], slide DX, click TEXT [N], key KEY, press KEY, release KEY, drag DX DY, tilt DEG, type TEXT, wait S, show, quit"); return report.ToString();
 			}
 		}
 		catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) { Say("bad argument: " + arg); }
@@ -469,22 +468,6 @@ public class Host
 		Rect r = found[n - 1].rect;
 		GUI.Click(new Vector2(r.x + r.width / 2, r.y + r.height / 2));
 		Engine.Frame();
-	}
-
-	// find NAME: every object of that name or path, where it is
-	void Find(string path)
-	{
-		var list = Engine.objects.FindAll(g => PathIs(g, path));
-		if (list.Count == 0) Say("none named '" + path + "'");
-		foreach (GameObject g in list.GetRange(0, Math.Min(list.Count, 30)))
-		{
-			string p = g.name;
-			for (Transform t = g.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
-			var tm = g.GetComponent<TextMesh>();
-			Say("  " + p + (g.activeInHierarchy ? "" : " (inactive)") + " pos " + g.transform.position + " local " + g.transform.localPosition
-				+ " rot " + g.transform.localEulerAngles + " scale " + g.transform.localScale + (tm != null ? " text '" + tm.text + "'" : "")
-				+ (g.rigidbody != null ? " velocity " + g.rigidbody.velocity : ""));
-		}
 	}
 
 	// the texts that can be seen: active, not empty, on screen within 40 units, facing the camera, not faded out

@@ -40,7 +40,6 @@ namespace UnityEngine
 		public void Play(string clip) { playing.Clear(); playing[clip] = Time.time; }
 		public void Stop() { playing.Clear(); }
 		public bool IsPlaying(string clip) => playing.TryGetValue(clip, out float t) && Time.time - t < 1;
-		public bool isPlaying { get { foreach (string c in playing.Keys) if (IsPlaying(c)) return true; return false; } }
 		internal override void Copied() { playing = new Dictionary<string, float>(); }
 	}
 

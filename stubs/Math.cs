@@ -143,7 +143,6 @@ namespace UnityEngine
 	public struct Bounds
 	{
 		public Vector3 center, extents;
-		public Vector3 size => extents * 2;
 	}
 
 	public struct Ray
@@ -171,7 +170,6 @@ namespace UnityEngine
 		public static float Atan2(float y, float x) => (float)System.Math.Atan2(y, x);
 		public static float Sqrt(float f) => (float)System.Math.Sqrt(f);
 		public static float Abs(float f) => System.Math.Abs(f);
-		public static int Abs(int f) => System.Math.Abs(f);
 		public static float Floor(float f) => (float)System.Math.Floor(f);
 		public static int FloorToInt(float f) => (int)System.Math.Floor(f);
 		public static float Ceil(float f) => (float)System.Math.Ceiling(f);
