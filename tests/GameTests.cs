@@ -270,6 +270,14 @@ public class GameTests : Play
 	}
 
 	[Fact]
+	public void A_three_star_record_lengthens_the_course()
+	{
+		Start("record 01.01 30 10 95 3 100 100\n");
+		Assert.Contains("lapLen: 120", OpenDay());
+		Assert.Equal(100, P.level.sLen);
+	}
+
+	[Fact]
 	public void A_record_is_only_replaced_by_a_better_score()
 	{
 		foreach (var (saved, kept) in new[] { (20, 20), (9, 10) })
