@@ -148,7 +148,7 @@ namespace UnityEngine
 		internal override void Copied() { started = on = false; }
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		Transform parentT;
 		internal List<Transform> children = new List<Transform>();
@@ -162,7 +162,6 @@ namespace UnityEngine
 			foreach (Transform c in children.ToArray())
 				foreach (Transform t in c.Tree()) yield return t;
 		}
-		public IEnumerator GetEnumerator() => children.GetEnumerator();
 
 		public Transform parent
 		{
