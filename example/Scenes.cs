@@ -245,8 +245,7 @@ public static class Scenes
 		foreach (FieldInfo f in typeof(SceneC).GetFields(BindingFlags.Public | BindingFlags.Instance))
 			if (f.FieldType == typeof(GUIStyle)) f.SetValue(sc, new GUIStyle { name = f.Name });
 
-		// the tube: a ring of 36 solid boxes whose inner faces are at radius 5, and a ring of 12 Ground triggers
-		// (30 degrees each, so that rolling round enters few) reaching 0.3 above the floor
+		// the tube: a ring of 36 solid boxes whose inner faces are at radius 5
 		Transform tube = Make("tube", null, Vector3.zero).transform;
 		var ice = Solid("ice", tube, Vector3.zero).GetComponent<MeshRenderer>();
 		for (int i = 0; i < 36; i++)
@@ -256,12 +255,6 @@ public static class Scenes
 			floor.transform.localRotation = q;
 			floor.layer = 2; // out of the Editor's ray
 			Box(floor, V(0.95f, 0.3f, 200));
-			if (i % 3 != 0) continue;
-			GameObject ground = Make("ground", tube, q * V(0, -5.05f, 0));
-			ground.transform.localRotation = q;
-			ground.tag = "Ground";
-			ground.layer = 2;
-			Box(ground, V(2.75f, 0.7f, 200), true);
 		}
 		Make("sky", null, V(0, 0, 60), typeof(MeshRenderer), typeof(UV_anima));
 
@@ -291,9 +284,14 @@ public static class Scenes
 		combo.R = Make("R", comboRoot.transform, Vector3.zero).transform;
 		combo.bubble = bubble; combo.bubbleT = Text("bubbleT", bubble.transform, Vector3.zero, "");
 
-		// the penguin at the view point, its shadow, the broken egg and the splash
+		// the penguin at the view point, its shadow, the broken egg and the splash; the tube's floor is one Ground trigger
+		// under the shadow, which the player's script turns to the penguin's angle, reaching 0.3 above the floor
 		Transform shadow = Make("shadow", null, Vector3.zero).transform;
 		Solid("shadowMesh", shadow, V(0, -4.95f, 0));
+		GameObject ground = Make("ground", shadow, V(0, -5.05f, 0));
+		ground.tag = "Ground";
+		ground.layer = 2;
+		Box(ground, V(2.75f, 0.7f, 200), true);
 		GameObject egg = Make("eggBreak", null, Vector3.zero);
 		var shells = new Rigidbody[2];
 		for (int i = 0; i < 2; i++)

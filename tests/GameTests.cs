@@ -80,24 +80,40 @@ public class GameTests : Play
 		Assert.DoesNotContain(gate, Engine.objects);
 	}
 
+	// Space pressed: did the penguin jump
+	bool Jumps()
+	{
+		host.Settle = 0.1f;
+		bool jumped = Do("press Space", "wait 0.2").Contains("sound: jump");
+		Do("release Space");
+		host.Settle = 1;
+		return jumped;
+	}
+
 	[Fact]
-	public void G3_space_or_a_touch_jumps_again_in_the_air_and_tilt_turns_gravity()
+	public void G3_space_or_a_touch_jumps_from_where_it_rests_in_the_air_only_with_the_wing_and_tilt_turns_gravity()
 	{
 		Start();
 		OpenDay();
 		Do("wait 2");
 		host.Settle = 0.1f;
 		Assert.Contains("sound: jump", Do("press Space", "wait 0.2"));
-		float y = P.transform.position.y;
-		Assert.True(y > -4);
-		Assert.Contains("sound: jump", Do("release Space", "press Space")); // in the air, one jump left
-		Assert.DoesNotContain("sound: jump", Do("release Space", "press Space"));
+		Assert.True(P.transform.position.y > -4);
+		Assert.DoesNotContain("sound: jump", Do("release Space", "press Space")); // in the air, no wing
 		Assert.Contains("sound: jumpDown", Do("release Space", "wait 2"));
 		Assert.Contains("sound: jump", Do("tap"));
-		Do("wait 2", "tilt 60", "wait 2");
-		Assert.True(P.transform.position.x > 3);
-		Assert.InRange(PlayerC.script.myShadow.eulerAngles.z, 45, 135);
+		Do("wait 2", "tilt 30", "wait 3");
+		Assert.True(P.transform.position.x > 2);
+		Assert.InRange(PlayerC.script.myShadow.eulerAngles.z, 15, 45);
 		Assert.True((Host.MainCamera().transform.rotation * Vector3.forward).x > 0.01f);
+		Assert.True(Jumps(), "from rest, rolled round the tube");
+
+		Go("0 2 0 -4.5\n" + Coins(30, 1));
+		for (int i = 0; i < 100 && P.state.item == null; i++) Do("wait 0.05");
+		Assert.Equal("wing", P.state.item);
+		host.Settle = 0.1f;
+		Do("press Space", "wait 0.2", "release Space");
+		Assert.Contains("sound: jump", Do("press Space"));
 	}
 
 	[Fact]
@@ -200,10 +216,14 @@ public class GameTests : Play
 		Assert.Contains("record 01.01 10 10 100 3 1 1", Save);
 		Do("tap Next", "tap Next");
 		Assert.Equal("01.02", Text("date"));
+		Do("wait 3");
+		Assert.True(Jumps(), "after Next, as on a fresh start");
 		Run();
 		Do("tap Restart", "tap Restart");
 		Assert.False(P.option.finish);
 		Assert.Equal("01.02", Text("date"));
+		Do("wait 3");
+		Assert.True(Jumps(), "after Restart, as on a fresh start");
 		Run();
 		Do("tap Quit", "tap Quit", "wait 1");
 		Assert.Equal("Menu", Engine.scene);
@@ -274,7 +294,7 @@ public class GameTests : Play
 	{
 		Start("record 01.01 30 10 95 3 100 100\n");
 		Assert.Contains("lapLen: 120", OpenDay());
-		Assert.Equal(100, P.level.sLen);
+		Assert.True(P.level.lapLen >= 130, "a course of 120 between the gates: " + P.level.lapLen);
 	}
 
 	[Fact]

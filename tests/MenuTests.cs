@@ -46,7 +46,7 @@ public class MenuTests : Play
 		Assert.Contains("day: 1", days);
 		Assert.Equal(2, Count(days, "back: locked"));
 		Assert.Contains("helpText: Start challenging this level.", Do("tap Day 1"));
-		Assert.Equal("Menu", Engine.scene);
+		Assert.Equal(0, Menu.nowDay);
 	}
 
 	[Fact]

@@ -145,7 +145,7 @@ public class PlayerC : MonoBehaviour {
 		Vector3 pushPow = new Vector3(pow*Mathf.Cos(angle) , pow*Mathf.Sin(angle) , 0);
 		Vector3 jumpPower = (-pushPow)*data.Player.jump.pow;
 	
-		if(data.Player.jump.times > 0 || data.Player.state.item=="wing" || !self){
+		if(data.Player.jump.times > 0 && !string.IsNullOrEmpty(data.Player.state.at) || data.Player.state.item=="wing" || !self){
 			data.Player.jump.times--;
 		} else if(!string.IsNullOrEmpty(data.Player.state.at)){
 			data.Player.jump.times = data.Player.jump.max;
