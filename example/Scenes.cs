@@ -67,7 +67,6 @@ public static class Scenes
 		GameObject cam = Make("Main Camera", null, Vector3.zero, typeof(Camera), typeof(AudioSource));
 		cam.tag = "MainCamera";
 		cam.camera.fieldOfView = 10; // a page 2.2 wide and 1.6 high at its distance
-		cam.audio.clip = new AudioClip("menuMusic");
 		Transform ct = cam.transform;
 		var mask = Solid("mask", ct, V(0, 0, 0.5f)).GetComponent<MeshRenderer>();
 		Material[] maskMs = Mats("maskClear", "maskFull");
@@ -130,7 +129,6 @@ public static class Scenes
 		Transform ground = groundGo.transform;
 		GameObject penguin = Make("penguin", null, V(0, -0.6f, 9.2f), typeof(CharacterController), typeof(AudioSource), typeof(Animation), typeof(SkinnedMeshRenderer));
 		penguin.transform.localScale = Vector3.one * 0.12f;
-		penguin.audio.clip = new AudioClip("walk");
 		GameObject pant = Make("pant", penguin.transform, V(0, 1, 0), typeof(Animation));
 
 		var m = Make("Menu", null, Vector3.zero).AddComponent<Menu>();
@@ -187,7 +185,6 @@ public static class Scenes
 		Transform viewPoint = Make("viewPoint", null, V(0, -4.5f, 0)).transform;
 		GameObject cam = Make("Main Camera", null, camPoss.position, typeof(Camera), typeof(AudioSource));
 		cam.tag = "MainCamera";
-		cam.audio.clip = new AudioClip("gameMusic");
 		cam.transform.LookAt(viewPoint.position);
 		Transform ct = cam.transform;
 		Transform dock = Make("dock", ct, Vector3.zero).transform;
@@ -390,7 +387,7 @@ public class Host
 			case "wait": Engine.Run(F(a, 0)); return Changes();
 			case "show": Say(Show()); return report.ToString();
 			case "quit": Quit = true; return report.ToString();
-			default: Say("commands: tap [NAME [N]], slide DX, click TEXT [N], key KEY, press KEY, release KEY, drag DX DY, tilt DEG, type TEXT, wait S, show, quit"); return report.ToString();
+			default: Say("commands: tap [NAME [N] [twice]], slide DX, click TEXT [N], key KEY, press KEY, release KEY, drag DX DY, tilt DEG, type TEXT, wait S, show, quit"); return report.ToString();
 			}
 		}
 		catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) { Say("bad argument: " + arg); }
@@ -435,9 +432,11 @@ public class Host
 		return list;
 	}
 
-	// tap NAME [N]: the mouse pressed and released on it (the Nth on screen); tap alone: a touch at the centre
+	// tap NAME [N] [twice]: the mouse pressed and released on it (the Nth on screen), twice a double click; tap alone: a touch at the centre
 	void Tap(string arg)
 	{
+		bool twice = arg.EndsWith(" twice");
+		if (twice) arg = arg.Substring(0, arg.Length - 6);
 		if (arg.Length == 0)
 		{
 			Input.SetTouch(Centre, TouchPhase.Began); Engine.Frame();
@@ -451,8 +450,11 @@ public class Host
 		Vector3 s = ScreenOf(list[n - 1]);
 		Input.mousePosition = new Vector3(s.x, s.y, 0);
 		Say("tap at " + Input.mousePosition);
-		Input.Press(KeyCode.Mouse0); Engine.Frame();
-		Input.Release(KeyCode.Mouse0); Engine.Frame();
+		for (int i = twice ? 2 : 1; i > 0; i--)
+		{
+			Input.Press(KeyCode.Mouse0); Engine.Frame();
+			Input.Release(KeyCode.Mouse0); Engine.Frame();
+		}
 	}
 
 	// click TEXT [N]: the (Nth) GUI control of the last frame with that text or style name
@@ -481,7 +483,7 @@ public class Host
 			if (!OnScreen(at, 0.1f) || at.z > 40) continue;
 			bool faded = false;
 			for (Transform p = g.transform; p != null && !faded; p = p.parent)
-				faded = p.gameObject.renderer is Renderer r && (!r.enabled || r.material.GetColor("_Color").a <= 0);
+				faded = p.gameObject.renderer is Renderer r && r.material.GetColor("_Color").a <= 0;
 			if (!faded) list.Add(t);
 		}
 		Sort(list);

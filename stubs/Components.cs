@@ -18,7 +18,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material[] list = { new Material("Default") };
-		public bool enabled = true;
 		public Material material { get { return list[0]; } set { list = (Material[])list.Clone(); list[0] = value; } }
 		public Material[] materials { get { return (Material[])list.Clone(); } set { list = (Material[])value.Clone(); } }
 	}
@@ -50,10 +49,8 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
-		public bool isPlaying;
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { Debug.Log("sound: " + clip.name); }
 	}
 
@@ -94,7 +91,7 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public bool isKinematic, useGravity = true;
-		public float drag, mass = 1;
+		public float drag;
 		internal Vector3 force;
 		internal HashSet<Collider> touching = new HashSet<Collider>();
 		public void AddForce(Vector3 f) { force += f; }
@@ -104,7 +101,7 @@ namespace UnityEngine
 	// every collider is a box in world space: the transform's position and rotation, size times scale
 	public class Collider : Component
 	{
-		public bool isTrigger, enabled = true;
+		public bool isTrigger;
 		internal virtual Vector3 Center => Vector3.zero;
 		internal virtual Vector3 Size => Vector3.one;
 		internal Vector3 WorldCenter => transform.TransformPoint(Center);
@@ -117,7 +114,7 @@ namespace UnityEngine
 				Vector3 h = HalfSize, e = Vector3.zero;
 				foreach (Vector3 axis in new[] { r * new Vector3(h.x, 0, 0), r * new Vector3(0, h.y, 0), r * new Vector3(0, 0, h.z) })
 					e += new Vector3(Mathf.Abs(axis.x), Mathf.Abs(axis.y), Mathf.Abs(axis.z));
-				return new Bounds { center = WorldCenter, extents = e };
+				return new Bounds { extents = e };
 			}
 		}
 	}

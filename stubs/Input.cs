@@ -5,13 +5,12 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None, Space, Escape, Return, Delete, Insert, Home, End, PageUp, PageDown,
-		UpArrow, DownArrow, LeftArrow, RightArrow, LeftShift, RightShift, LeftControl, RightControl, LeftCommand,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Mouse0, Mouse1, Mouse2
+		Space, Escape, Delete, Insert, Home, End, PageUp, PageDown,
+		UpArrow, DownArrow, LeftShift, RightShift, RightControl, LeftCommand, S, W,
+		Mouse0, Mouse1
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Ended }
 
 	public struct Touch
 	{
@@ -74,6 +73,9 @@ namespace UnityEngine
 		public static List<Control> controls = new List<Control>();
 		static List<Control> drawing = new List<Control>();
 		static Vector2? nextClick, click;
+		static Vector2 lastPress;
+		static float lastPressTime = -1;
+		static int clicks;
 		static string typed;
 		static Rect focus = new Rect(-1, -1, 0, 0);
 		static Vector2 offset;
@@ -82,13 +84,22 @@ namespace UnityEngine
 		// host side: a click at a point (pixels, y down) and text typed into the focused field, in the next frame
 		public static void Click(Vector2 point) { nextClick = point; }
 		public static void Type(string text) { typed = text; }
-		internal static void Reset() { nextClick = click = null; typed = null; controls.Clear(); }
+		internal static void Reset() { nextClick = click = null; typed = null; controls.Clear(); lastPressTime = -1; }
 
+		// every mouse press, on a control or in the scene, is that frame's mouse event; its click count goes up
+		// while presses come at about the same point within the double-click time
 		internal static void BeginFrame()
 		{
 			click = nextClick; nextClick = null;
 			drawing = new List<Control>();
-			Event.current = new Event { isMouse = click != null, clickCount = click != null ? 1 : 0 };
+			bool press = click != null || Input.GetKeyDown(KeyCode.Mouse0) || Input.GetKeyDown(KeyCode.Mouse1);
+			Vector2 at = click ?? new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+			if (press)
+			{
+				clicks = Time.time - lastPressTime < 0.5f && Vector2.Distance(at, lastPress) < 5 ? clicks + 1 : 1;
+				lastPress = at; lastPressTime = Time.time;
+			}
+			Event.current = new Event { isMouse = press, clickCount = press ? clicks : 0 };
 		}
 		internal static void EndFrame() { controls = drawing; click = null; }
 

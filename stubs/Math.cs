@@ -5,7 +5,6 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) : this(x, y, 0) { }
 		public static Vector3 zero => new Vector3(0, 0, 0);
 		public static Vector3 one => new Vector3(1, 1, 1);
 		public static Vector3 up => new Vector3(0, 1, 0);
@@ -40,7 +39,6 @@ namespace UnityEngine
 		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-		public override string ToString() => "(" + x.ToString("F2") + ", " + y.ToString("F2") + ")";
 	}
 
 	public struct Quaternion
@@ -129,7 +127,6 @@ namespace UnityEngine
 	{
 		public float r, g, b, a;
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-		public override string ToString() => "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
 	}
 
 	public struct Rect
@@ -142,7 +139,7 @@ namespace UnityEngine
 
 	public struct Bounds
 	{
-		public Vector3 center, extents;
+		public Vector3 extents;
 	}
 
 	public struct Ray
@@ -155,7 +152,6 @@ namespace UnityEngine
 	{
 		public Collider collider;
 		public float distance;
-		public Vector3 point;
 		public Transform transform => collider ? collider.transform : null;
 	}
 

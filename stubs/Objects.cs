@@ -50,7 +50,6 @@ namespace UnityEngine
 			Attach(transform);
 			Engine.all.Add(this);
 		}
-		public GameObject() : this("New Game Object") { }
 
 		internal void Attach(Component c)
 		{
