@@ -1,5 +1,7 @@
-// The Editor scene's jobs (E1-E6 in JOBS.md), played with typed commands; units are saved in the fixture's folder.
+// The Editor scene's jobs, E1 to E6 (browse, put, select and move, save, play, pause and view), played with typed
+// commands; units are saved in the fixture's folder.
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -61,13 +63,27 @@ public class EditorTests : Play
 	}
 
 	[Fact]
-	public void E4_save_writes_the_unit_file()
+	public void E3_the_right_button_turns_the_selection_to_the_tilt_and_a_double_click_selects_another_alone()
 	{
 		Start(); OpenEditor();
-		Do("wait 3", "key Escape", "click Clear", "click coin", "click Save");
+		Do("wait 3", "key Escape", "tap coin", "tilt 33", "press Mouse1", "release Mouse1");
+		Assert.True(Shown("Pos >6.00\nRot >35\nSum >1"), "turned to the tilt in steps of 5");
+		Do("tap coin 2");
+		Assert.True(Shown("Pos >6.00"), "one click keeps the selection");
+		Do("tap coin 2 twice");
+		Assert.True(Shown("Pos >8.00\nRot >0\nSum >1"));
+	}
+
+	[Fact]
+	public void E4_save_writes_the_unit_file_in_order_of_position()
+	{
+		Start(); OpenEditor();
+		Do("wait 3", "key Escape", "click tree", "click Save");
 		string[] lines = File.ReadAllLines(Unit("1.01"));
-		Assert.Single(lines);
-		Assert.Equal("0", lines[0].Split(' ')[1]);
+		int[] pos = lines.Select(l => int.Parse(l.Split(' ')[0])).ToArray();
+		Assert.Equal(7, lines.Length);
+		Assert.Equal(pos.OrderBy(p => p), pos);
+		Assert.Equal("3", lines[0].Split(' ')[1]); // the tree, put last, before the coins
 	}
 
 	[Fact]

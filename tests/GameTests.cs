@@ -1,4 +1,5 @@
-// The Game scene's jobs (G1-G10 of JOBS.md) and the branches of their rules, played with typed commands.
+// The Game scene's jobs, G1 to G10 (course, motion, jump and tilt, start gate, coins, items, obstacles, pause, finish,
+// ready go), and the branches of their rules, played with typed commands.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

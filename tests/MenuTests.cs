@@ -1,4 +1,4 @@
-// The Menu scene's jobs (M1-M8 in JOBS.md), played with typed commands.
+// The Menu scene's jobs, M1 to M8 (main page, months, days, play, music, reset, links, editor), played with typed commands.
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -89,7 +89,10 @@ public class MenuTests : Play
 		Assert.Contains("music False", File.ReadAllText(Game.file));
 		Start();
 		Assert.False(P.option.music);
-		Assert.Contains("off: music off", Do("tap Option", "tap Option"));
+		string s = Do("tap Option", "tap Option");
+		Assert.Contains("off: music off", s);
+		Assert.DoesNotContain("sound:", s + Do("wait 1", "tap Back") + OpenDay() + Do("wait 3", "tap")); // menu and game alike
+		Assert.Equal("Game", Engine.scene);
 	}
 
 	[Fact]
