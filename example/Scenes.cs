@@ -281,8 +281,7 @@ public static class Scenes
 		combo.R = Make("R", comboRoot.transform, Vector3.zero).transform;
 		combo.bubble = bubble; combo.bubbleT = Text("bubbleT", bubble.transform, Vector3.zero, "");
 
-		// the penguin at the view point, its shadow, the broken egg and the splash; the tube's floor is one Ground trigger
-		// under the shadow, which the player's script turns to the penguin's angle, reaching 0.3 above the floor
+		// the penguin at the view point, its shadow (turned under it, with the floor's one Ground trigger), the broken egg and the splash
 		Transform shadow = Make("shadow", null, Vector3.zero).transform;
 		Solid("shadowMesh", shadow, V(0, -4.95f, 0));
 		GameObject ground = Make("ground", shadow, V(0, -5.05f, 0));

@@ -86,8 +86,7 @@ namespace UnityEngine
 		public static void Type(string text) { typed = text; }
 		internal static void Reset() { nextClick = click = null; typed = null; controls.Clear(); lastPressTime = -1; }
 
-		// every mouse press, on a control or in the scene, is that frame's mouse event; its click count goes up
-		// while presses come at about the same point within the double-click time
+		// every mouse press is that frame's mouse event, counted up while presses come near in place and time
 		internal static void BeginFrame()
 		{
 			click = nextClick; nextClick = null;
