@@ -54,8 +54,11 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) => touches[index];
 	}
 
+	public enum EventType { Layout, MouseDown, Repaint }
+
 	public class Event
 	{
+		public EventType type;
 		public bool isMouse;
 		public int clickCount;
 		public static Event current { get; internal set; } = new Event();
@@ -80,13 +83,15 @@ namespace UnityEngine
 		static Rect focus = new Rect(-1, -1, 0, 0);
 		static Vector2 offset;
 		internal static float layoutY;
+		internal static List<Event> events;
 
 		// host side: a click at a point (pixels, y down) and text typed into the focused field, in the next frame
 		public static void Click(Vector2 point) { nextClick = point; }
 		public static void Type(string text) { typed = text; }
 		internal static void Reset() { nextClick = click = null; typed = null; controls.Clear(); lastPressTime = -1; }
 
-		// every mouse press is that frame's mouse event, counted up while presses come near in place and time
+		// OnGUI runs to lay out, for the frame's mouse press if any, and to repaint; a press's clicks are counted up
+		// while presses come near in place and time
 		internal static void BeginFrame()
 		{
 			click = nextClick; nextClick = null;
@@ -98,19 +103,21 @@ namespace UnityEngine
 				clicks = Time.time - lastPressTime < 0.5f && Vector2.Distance(at, lastPress) < 5 ? clicks + 1 : 1;
 				lastPress = at; lastPressTime = Time.time;
 			}
-			Event.current = new Event { isMouse = press, clickCount = press ? clicks : 0 };
+			events = new List<Event> { new Event { type = EventType.Layout } };
+			if (press) events.Add(new Event { type = EventType.MouseDown, isMouse = true, clickCount = clicks });
+			events.Add(new Event { type = EventType.Repaint });
 		}
 		internal static void EndFrame() { controls = drawing; click = null; }
 
 		static Rect Draw(Rect r, string text, GUIStyle style)
 		{
 			r.x += offset.x; r.y += offset.y;
-			drawing.Add(new Control { rect = r, text = string.IsNullOrEmpty(text) && style != null ? style.name : text });
+			if (Event.current.type == EventType.Repaint) drawing.Add(new Control { rect = r, text = string.IsNullOrEmpty(text) && style != null ? style.name : text });
 			return r;
 		}
 		static bool Clicked(Rect r)
 		{
-			if (click == null || !r.Contains(click.Value)) return false;
+			if (click == null || !Event.current.isMouse || !r.Contains(click.Value)) return false;
 			click = null;
 			return true;
 		}

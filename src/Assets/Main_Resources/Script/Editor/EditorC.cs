@@ -108,7 +108,7 @@ public class EditorC : MonoBehaviour {
 				i++;
 			}
 			
-			if (Input.GetKeyDown(KeyCode.End)) {
+			if (Input.GetKeyDown(KeyCode.End) && Event.current.type == EventType.Repaint) {
 				if (allSL.length != 0) StartCoroutine(inputMultyItem());
 				else if (lastId >= 0) selectObj(LM.script.inputItem(lastId));
 			}
