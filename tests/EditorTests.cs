@@ -1,5 +1,6 @@
 // The Editor scene's jobs, E1 to E6 (browse, put, select and move, save, play, pause and view), played with typed
 // commands; units are saved in the fixture's folder.
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -84,6 +85,23 @@ public class EditorTests : Play
 		Assert.Equal(7, lines.Length);
 		Assert.Equal(pos.OrderBy(p => p), pos);
 		Assert.Equal("3", lines[0].Split(' ')[1]); // the tree, put last, before the coins
+	}
+
+	[Fact]
+	public void E4_E5_a_comma_locale_reads_and_writes_the_point_decimals_of_units_and_days()
+	{
+		CultureInfo keep = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Start(); OpenEditor();
+			string one = File.ReadAllText(Unit("1.01"));
+			Do("wait 3", "key Escape", "click Save");
+			Assert.Equal(one, File.ReadAllText(Unit("1.01")));
+			Do("click Play");
+			Assert.Equal(0.4f, P.level.difficult); // day 01.01's "difficult 0.4"
+		}
+		finally { CultureInfo.CurrentCulture = keep; }
 	}
 
 	[Fact]

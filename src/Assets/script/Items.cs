@@ -32,7 +32,7 @@ public class Items
 				p.pos = int.Parse(v[0]);
 				p.id = int.Parse(v[1]);
 				p.rot = int.Parse(v[2]);
-				p.high = float.Parse(v[3]);
+				p.high = float.Parse(v[3], System.Globalization.CultureInfo.InvariantCulture);
 				if(p.id == coinId) u.star++;
 				items.Push(p);
 			}

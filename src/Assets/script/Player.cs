@@ -44,9 +44,9 @@ public class Player
 			switch(v[0])
 			{
 			case "step": level.step = int.Parse(v[1]); break;
-			case "difficult": level.difficult = float.Parse(v[1]); break;
+			case "difficult": level.difficult = float.Parse(v[1], System.Globalization.CultureInfo.InvariantCulture); break;
 			case "length": level.sLen = int.Parse(v[1]); break;
-			case "speed": level.speed = float.Parse(v[1]); break;
+			case "speed": level.speed = float.Parse(v[1], System.Globalization.CultureInfo.InvariantCulture); break;
 			}
 		}
 		level.length = level.sLen;

@@ -622,7 +622,7 @@ public class EditorC : MonoBehaviour {
 		saveArr = Items.sort(saveArr);
 		string allData = "";
 		foreach (item obj in saveArr) {
-			allData += obj.pos.ToString("F0") + " " + obj.id.ToString("F0") + " " + obj.rot.ToString("F0") + " " + obj.high.ToString("F1") + "\n";
+			allData += obj.pos.ToString("F0") + " " + obj.id.ToString("F0") + " " + obj.rot.ToString("F0") + " " + obj.high.ToString("F1", System.Globalization.CultureInfo.InvariantCulture) + "\n";
 		}
 		return allData;
 	}
