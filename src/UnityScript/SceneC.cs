@@ -20,43 +20,43 @@ public class SceneC : MonoBehaviour
     
     private float graPower = -9.81f;
     private float fps;
-    private Rect fpsR = RECT.ini(new Rect(0, 0.8f, 0.1f, 0.1f));
-    private Rect UseAccRec = RECT.ini(new Rect(0, 0.9f, 1, 0.1f));
-    private Rect keyVRect = RECT.ini(new Rect(0, 0.9f, 1, 0.1f));
+    private Rect fpsR { get { return RECT.ini(new Rect(0, 0.8f, 0.1f, 0.1f)); } }
+    private Rect UseAccRec { get { return RECT.ini(new Rect(0, 0.9f, 1, 0.1f)); } }
+    private Rect keyVRect { get { return RECT.ini(new Rect(0, 0.9f, 1, 0.1f)); } }
     private GUIStyle nullS = new GUIStyle();
     private Rect menuDockR;
-    private Rect menuHideR = RECT.ini(new Rect(0, 0.8875f, 1, 1));
+    private Rect menuHideR { get { return RECT.ini(new Rect(0, 0.8875f, 1, 1)); } }
     private Rect ruleDockR;
-    private Rect ruleShowR = RECT.ini(new Rect(0, 0, 1, 0.1666666f));
+    private Rect ruleShowR { get { return RECT.ini(new Rect(0, 0, 1, 0.1666666f)); } }
     private bool showMenuGUI;
-    private Rect editorR = RECT.ini(new Rect(0.665625f, 0.175f, 0.20625f, 0.06666667f));
-    private Rect penguinR = RECT.ini(new Rect(0.040625f, 0, 0.921875f, 0.1f));
+    private Rect editorR { get { return RECT.ini(new Rect(0.665625f, 0.175f, 0.20625f, 0.06666667f)); } }
+    private Rect penguinR { get { return RECT.ini(new Rect(0.040625f, 0, 0.921875f, 0.1f)); } }
     public GUIStyle raceLineS;
-    private Rect raceLineR = RECT.ini(new Rect(0.05f, 0.0125f, 0.9f, 0.1f));
-    private Rect racePointR = RECT.ini(new Rect(0.838f, 0.028f, 0.1f, 0.06666666f));
+    private Rect raceLineR { get { return RECT.ini(new Rect(0.05f, 0.0125f, 0.9f, 0.1f)); } }
+    private Rect racePointR;
     public GUIStyle racePointS;
     private float racePointX;
     private float raceLineWidth;
-    private int menuSpeed = Screen.height * 2;
-    private Rect menuShowR = RECT.ini(new Rect(0, 0.698f, 1, 1));
+    private int menuSpeed { get { return Screen.height * 2; } }
+    private Rect menuShowR { get { return RECT.ini(new Rect(0, 0.698f, 1, 1)); } }
     public GUIStyle pauseBS;
-    private Rect pauseBR = RECT.ini(new Rect(0.4f, 0f, 0.2f, 0.1333333f));
+    private Rect pauseBR { get { return RECT.ini(new Rect(0.4f, 0f, 0.2f, 0.1333333f)); } }
     public GUIStyle returnBS;
     public GUIStyle musicBS;
-    private Rect musicBR = RECT.ini(new Rect(0.06f, 0.168f, 0.15f, 0.1f));
+    private Rect musicBR;
     public GUIStyle iceTexBS;
-    private Rect iceTexBR = RECT.ini(new Rect(0.3f, 0.168f, 0.15f, 0.1f));
+    private Rect iceTexBR;
     public GUIStyle backToMenuS;
-    private Rect backToMenuR = RECT.ini(new Rect(0.56f, 0.168f, 0.15f, 0.1f));
+    private Rect backToMenuR { get { return RECT.ini(new Rect(0.56f, 0.168f, 0.15f, 0.1f)); } }
     public GUIStyle restartMenuS;
-    private Rect restartMenuR = RECT.ini(new Rect(0.828125f, 0.168f, 0.15f, 0.1f));
+    private Rect restartMenuR { get { return RECT.ini(new Rect(0.828125f, 0.168f, 0.15f, 0.1f)); } }
     public GUIStyle musicOffBS;
     public GUIStyle menuGS;
-    private Rect menuGR = RECT.ini(new Rect(0, 0.08333334f, 1, 0.225f));
+    private Rect menuGR { get { return RECT.ini(new Rect(0, 0.08333334f, 1, 0.225f)); } }
     public GUIStyle restartGameS;
-    private Rect restartGameR = RECT.ini(new Rect(0.048f, 0.038f, 0.08125f, 0.05416667f));
+    private Rect restartGameR { get { return RECT.ini(new Rect(0.048f, 0.038f, 0.08125f, 0.05416667f)); } }
     public GUIStyle showGridS;
-    private Rect showGridR = RECT.ini(new Rect(0.884375f, 0.038f, 0.08125f, 0.05416667f));
+    private Rect showGridR { get { return RECT.ini(new Rect(0.884375f, 0.038f, 0.08125f, 0.05416667f)); } }
     public GUIStyle showGridOffS;
     public GameObject helpRoot;
     public MeshRenderer mask;
@@ -83,6 +83,9 @@ public class SceneC : MonoBehaviour
     
     public virtual IEnumerator Start()
     {
+        racePointR = RECT.ini(new Rect(0.838f, 0.028f, 0.1f, 0.06666666f));
+        musicBR = RECT.ini(new Rect(0.06f, 0.168f, 0.15f, 0.1f));
+        iceTexBR = RECT.ini(new Rect(0.3f, 0.168f, 0.15f, 0.1f));
         if (1f * Screen.width / Screen.height != 1.3333334f)
         {
             float num2;

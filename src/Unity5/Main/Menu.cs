@@ -10,7 +10,7 @@ public class Menu : MonoBehaviour
 	public Transform sunEyesT;//player在logo的太阳里留下的ｅｙｅｓ seting in sun by player
 	public Transform ground;//ｌｏｇｏ的ｇｒｏｕｎｄ logo's ground
 	private Vector2 firstPress;
-	private int touchMin = (int)(Screen.width * 0.1f);//触控信息
+	private int touchMin { get { return (int)(Screen.width * 0.1f); } }//触控信息
 	private float fixAngle;//测试手机角度
 
 	public CharacterController penguin;//penguin 的角色控制器  penguin's controll
@@ -28,7 +28,7 @@ public class Menu : MonoBehaviour
 	private float camGoto;//镜头的目的 where camera's goto
 
 	private bool onSlip;//是否在刮 whether slip
-	private int slipMin = (int)(Screen.width * 0.3f);//滑动最少要滑多远 limit slip min
+	private int slipMin { get { return (int)(Screen.width * 0.3f); } }//滑动最少要滑多远 limit slip min
 
 	public Transform arrowRoot;//右方箭头 right arrow root
 	public GameObject arrowR;//右箭头 right

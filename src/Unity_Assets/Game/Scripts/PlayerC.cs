@@ -8,7 +8,7 @@ public class PlayerC : MonoBehaviour {
 	public Transform myShadow;
 	private float shadowRad;
 	
-	private float maxY = 0.1f*Screen.height;
+	private float maxY { get { return 0.1f*Screen.height; } }
 	private bool touchOn;
 	private bool onHole;
 	private Collider lastTrigger;

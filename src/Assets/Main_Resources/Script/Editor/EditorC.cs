@@ -11,20 +11,20 @@ public class EditorC : MonoBehaviour {
 	private GameObject[] profabs = new GameObject[0];
 	public GUIStyle nullS;
 	
-	private Rect pauseR = RECT.ini(new Rect(0, 0.9f, 1, 0.1f));
+	private Rect pauseR { get { return RECT.ini(new Rect(0, 0.9f, 1, 0.1f)); } }
 	
 	private string mapName = "";
 	private string lastMapName = "";
 	private string openMapName = "";
-	private Rect mapNameR = RECT.ini(new Rect(0.44375f, 0.01666667f, 0.20625f, 0.06666667f));
-	private Rect NextR = RECT.ini(new Rect(0.76875f, 0.01666667f, 0.1f, 0.06666667f));
-	private Rect LastR = RECT.ini(new Rect(0.665625f, 0.01666667f, 0.1f, 0.06666667f));
-	private Rect monthLR = RECT.ini(new Rect(0.225f, 0.01666667f, 0.1f, 0.06666667f));
-	private Rect monthRR = RECT.ini(new Rect(0.325f, 0.01666667f, 0.1f, 0.06666667f));
-	private Rect loadR = RECT.ini(new Rect(0.44375f, 0.09375f, 0.20625f, 0.06666667f));
-	private Rect saveR = RECT.ini(new Rect(0.225f, 0.09583333f, 0.20625f, 0.06666667f));
-	private Rect changeR = RECT.ini(new Rect(0.665625f, 0.09375f, 0.20625f, 0.06666667f));
-	private Rect clearR = RECT.ini(new Rect(0.225f, 0.175f, 0.20625f, 0.06666667f));
+	private Rect mapNameR { get { return RECT.ini(new Rect(0.44375f, 0.01666667f, 0.20625f, 0.06666667f)); } }
+	private Rect NextR { get { return RECT.ini(new Rect(0.76875f, 0.01666667f, 0.1f, 0.06666667f)); } }
+	private Rect LastR { get { return RECT.ini(new Rect(0.665625f, 0.01666667f, 0.1f, 0.06666667f)); } }
+	private Rect monthLR { get { return RECT.ini(new Rect(0.225f, 0.01666667f, 0.1f, 0.06666667f)); } }
+	private Rect monthRR { get { return RECT.ini(new Rect(0.325f, 0.01666667f, 0.1f, 0.06666667f)); } }
+	private Rect loadR { get { return RECT.ini(new Rect(0.44375f, 0.09375f, 0.20625f, 0.06666667f)); } }
+	private Rect saveR { get { return RECT.ini(new Rect(0.225f, 0.09583333f, 0.20625f, 0.06666667f)); } }
+	private Rect changeR { get { return RECT.ini(new Rect(0.665625f, 0.09375f, 0.20625f, 0.06666667f)); } }
+	private Rect clearR { get { return RECT.ini(new Rect(0.225f, 0.175f, 0.20625f, 0.06666667f)); } }
 
 	private int lastId = -1;
 	public Transform myShadow;

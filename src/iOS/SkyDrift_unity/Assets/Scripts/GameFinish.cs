@@ -28,7 +28,7 @@ public class GameFinish : MonoBehaviour {
 	public Animation readyGoAnima;
 	bool passOn = true;
 	string[] dayS={"SUN","MON","TUE","WED","THU","FRI","SAT"};
-	int touchRange = (int)(Screen.width*0.1f);
+	int touchRange { get { return (int)(Screen.width*0.1f); } }
 	int lastSelect;
 	void OnEnable(){
 		angleChangeTime = 0;
