@@ -1,4 +1,4 @@
-// Stand-in for UnityScript's and Boo's runtime libraries (not their code): the members the scripts call.
+// Stand-in for UnityScript's runtime library (not its code): the members the scripts call.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -29,19 +29,5 @@ namespace UnityScript.Lang
 			foreach (object v in values) a.Push(v);
 			return a;
 		}
-	}
-
-	public static class Extensions
-	{
-		public static int get_length(string s) => s.Length;
-		public static int get_length(System.Array a) => a.Length;
-	}
-}
-
-namespace Boo.Lang.Runtime
-{
-	public static class RuntimeServices
-	{
-		public static string op_Addition(string a, string b) => a + b;
 	}
 }

@@ -127,7 +127,7 @@ script = ((Combo)( this.GetComponent("Combo") ));
           d.z = e = b;
           this.transform.eulerAngles = g = d;
 		
-        f= ( UnityScript.Lang.Extensions.get_length(this.comboNowT.text)) * 0.36f;
+        f= this.comboNowT.text.Length * 0.36f;
          h = this.R.localPosition;
          m = h;
          m.x = r=f;

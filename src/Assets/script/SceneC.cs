@@ -1,5 +1,4 @@
 using UnityEngine;
-using Boo.Lang.Runtime;
 using System.Collections;
 
 [System.Serializable]
@@ -72,7 +71,7 @@ public class SceneC : MonoBehaviour
     public virtual void refreshShow(string score, string rate)
     {
         scoreT.text = score;
-        rateT.text = RuntimeServices.op_Addition(rate, "%");
+        rateT.text = rate + "%";
     }
     
     public virtual void OnEnable()

@@ -32,7 +32,7 @@ public class UV_anima : UnityEngine.MonoBehaviour
 	
 	}
 
-    if (this.UV.renderer.renderer.materials.Length > 1)
+    if (this.UV.renderer.materials.Length > 1)
     {
         this.StartCoroutine_Auto(this.multiLayer());
     }
@@ -47,7 +47,7 @@ public class UV_anima : UnityEngine.MonoBehaviour
 
  public virtual  System.Collections.IEnumerator multiLayer()
 {
-  int materialCount = UnityScript.Lang.Extensions.get_length(this.UV.renderer.renderer.materials);
+  int materialCount = this.UV.renderer.materials.Length;
 
   if (this.layer >= materialCount)
   {
