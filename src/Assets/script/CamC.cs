@@ -29,24 +29,12 @@ this.sunEyesT.parent.gameObject.animation.Play();
  public virtual void Update()
 {
 
-     float a = Acc.fixAngle * 57.29578f;
-     UnityEngine.Vector3 b = this.menuT.eulerAngles;
-	 float d ;
-	 UnityEngine.Vector3 e;
-	 
-	 float g ;
-	 UnityEngine.Vector3 h;
-
-	 b.z =g= a;
-	 this.menuT.eulerAngles =h= b;
-     d = -this.menuT.eulerAngles.z;
-     e = this.dockT.eulerAngles;
-	 
-	 float r;
-	 UnityEngine.Vector3 s;
-
-	 e.z = r=d;
-	 this.dockT.eulerAngles =s= e;
+     UnityEngine.Vector3 menuAngles = this.menuT.eulerAngles;
+     menuAngles.z = Acc.fixAngle * 57.29578f;
+     this.menuT.eulerAngles = menuAngles;
+     UnityEngine.Vector3 dockAngles = this.dockT.eulerAngles;
+     dockAngles.z = -this.menuT.eulerAngles.z;
+     this.dockT.eulerAngles = dockAngles;
 
   this.sunEyesT.position = (this.sunEyesT.parent.position * 0.99f) +  (data.Player.transform.position * 0.01f);
 

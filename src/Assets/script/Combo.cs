@@ -102,44 +102,15 @@ script = ((Combo)( this.GetComponent("Combo") ));
 
          
          this.transform.position = pos;
-         float a;
-         float b;
-         UnityEngine.Vector3 d;
-         float e;
-         float f;
-         UnityEngine.Vector3 g;
-         UnityEngine.Vector3 h;
-         UnityEngine.Vector3 m;
-         float r;
-         UnityEngine.Vector3 w;
-         float x;
-         float y;
-         UnityEngine.Vector3 z;
-         
-         
-         float az ;
-		 UnityEngine.Vector3 bx;
-         a = rot + UnityEngine.Random.Range(-30, 30);
-         
-         b =a;
-         d = this.transform.eulerAngles;
-         
-          d.z = e = b;
-          this.transform.eulerAngles = g = d;
-		
-        f= this.comboNowT.text.Length * 0.36f;
-         h = this.R.localPosition;
-         m = h;
-         m.x = r=f;
-         this.R.localPosition = w = m;
-		
-		x= 0.228f - (this.R.localPosition.x*0.38f);
-         z = this.root.transform.localPosition;
-          
-           y =x;
-           z.x = az =y;
-           bx = z;
-           this.root.transform.localPosition = bx;
+         UnityEngine.Vector3 angles = this.transform.eulerAngles;
+         angles.z = rot + UnityEngine.Random.Range(-30, 30);
+         this.transform.eulerAngles = angles;
+         UnityEngine.Vector3 rPos = this.R.localPosition;
+         rPos.x = this.comboNowT.text.Length * 0.36f;
+         this.R.localPosition = rPos;
+         UnityEngine.Vector3 rootPos = this.root.transform.localPosition;
+         rootPos.x = 0.228f - (this.R.localPosition.x*0.38f);
+         this.root.transform.localPosition = rootPos;
 
          
          this.root.animation.Play("start");

@@ -53,9 +53,8 @@ public class EditorC : MonoBehaviour {
 	public IEnumerator Start () {
 		script = (EditorC)GetComponent("EditorC");
 		this.transform.position = data.Player.viewPoint.position;
-		float plyPosY = transform.position.z;
 		Vector3 myPos = myShadow.position;
-		myPos.z = plyPosY;
+		myPos.z = transform.position.z;
 		myShadow.position = myPos;
 		
 		data.Player.finishRoot.SetActiveRecursively(false);
@@ -174,10 +173,9 @@ public class EditorC : MonoBehaviour {
 	public void Update() {
 		data.Player.state.speed = Vector3.Distance(Vector3.zero, this.rigidbody.velocity);
 		if (data.Player.state.speed == 0) SceneC.script.fixPlayerPos();
-		float thisAng2 = (Mathf.PI - Mathf.Atan2(this.transform.position.x, this.transform.position.y)) * 57.29578f;
-		Vector3 myPos = myShadow.eulerAngles;
-		myPos.z = thisAng2;
-		myShadow.eulerAngles = myPos;
+		Vector3 myRot = myShadow.eulerAngles;
+		myRot.z = (Mathf.PI - Mathf.Atan2(this.transform.position.x, this.transform.position.y)) * 57.29578f;
+		myShadow.eulerAngles = myRot;
 		keyCtr();
 	}
 	

@@ -41,9 +41,8 @@ public class GameFinish : MonoBehaviour {
 		int range = Mathf.FloorToInt(Acc.nowAngle*Mathf.Rad2Deg / 90 +4.5f) *90;
 		if(range != transform.eulerAngles.z &&  Time.time - angleChangeTime > 0.38f){
 			angleChangeTime = Time.time;
-			int z1 = range;
 			Vector3 ea = transform.eulerAngles;
-			ea.z = z1;
+			ea.z = range;
 			transform.eulerAngles = ea;
 		}
 		
@@ -207,8 +206,7 @@ public class GameFinish : MonoBehaviour {
 			yield return new WaitForEndOfFrame();
 			setColor.a += Time.deltaTime*5;
 			root.renderer.material.SetColor("_Color",setColor);
-			float newY = setColor.a;
-			transform.localScale = new Vector3(transform.localScale.x,newY,transform.localScale.z);
+			transform.localScale = new Vector3(transform.localScale.x,setColor.a,transform.localScale.z);
 		}
 		transform.localScale = Vector3.one;
 		Game.save();

@@ -168,9 +168,8 @@ public class Menu : MonoBehaviour
 						slipMenu((int)(Input.mousePosition.x - firstPress.x));
 				}
 			}
-            float zAngle = Mathf.Sin(Time.time * 5) * 0.018f;
             Vector3 sunPos = sun.localPosition;
-            sunPos.y = zAngle;
+            sunPos.y = Mathf.Sin(Time.time * 5) * 0.018f;
             sun.localPosition = sunPos;
 
             sunEyesT.position = sunEyesT.parent.position*0.99f + penguin.transform.position*0.01f;
@@ -180,9 +179,8 @@ public class Menu : MonoBehaviour
             else if(toward > (data.halfPI))
                 toward = (data.halfPI);
             fixAngle = Mathf.Lerp(fixAngle,(toward),Time.deltaTime*2);
-            float zAngle2 = fixAngle * 0.1f;
             Vector3 groundPos = ground.transform.position;
-            groundPos.x = zAngle2;
+            groundPos.x = fixAngle * 0.1f;
             ground.transform.position = groundPos;
 			cameraMove();
 
@@ -286,9 +284,8 @@ public class Menu : MonoBehaviour
 	//镜头移动    camera move
 	public void cameraMove()
 	{
-		var goto2 = cam.transform.position.x + (camGoto - cam.transform.position.x)*Time.deltaTime*2;
 		Vector3 camPos = cam.transform.position;
-		camPos.x = goto2;
+		camPos.x = cam.transform.position.x + (camGoto - cam.transform.position.x)*Time.deltaTime*2;
 		cam.transform.position = camPos;
 	}
 

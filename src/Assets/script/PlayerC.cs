@@ -31,8 +31,7 @@ public class PlayerC : MonoBehaviour {
 		script = (PlayerC)GetComponent("PlayerC");
 		transform.position = data.Player.viewPoint.position;
 		
-		float z = transform.position.z;
-		Vector3 tmp = myShadow.position; tmp.z = z; myShadow.position = tmp;
+		Vector3 tmp = myShadow.position; tmp.z = transform.position.z; myShadow.position = tmp;
 		
 		anima.Play("idle");
 	}
@@ -53,8 +52,7 @@ public class PlayerC : MonoBehaviour {
 		}
 		
 		shadowRad = Mathf.PI - Mathf.Atan2(transform.position.x , transform.position.y);
-		float degree = shadowRad*Mathf.Rad2Deg;
-		Vector3 tmp = myShadow.eulerAngles; tmp.z = degree; myShadow.eulerAngles = tmp;
+		Vector3 tmp = myShadow.eulerAngles; tmp.z = shadowRad*Mathf.Rad2Deg; myShadow.eulerAngles = tmp;
 		
 		if (!data.Player.option.pause) {
 			if (Input.touchCount != 0) {
@@ -76,8 +74,7 @@ public class PlayerC : MonoBehaviour {
 			Vector3 vel = rigidbody.velocity; vel.z = 0; rigidbody.velocity = vel;
 			Vector3 euler = transform.eulerAngles; euler.y = 0; transform.eulerAngles = euler;
 			euler = transform.eulerAngles; euler.x = 0; transform.eulerAngles = euler;
-			float z = data.Player.viewPoint.position.z;
-			Vector3 pos = transform.position; pos.z = z; transform.position = pos;
+			Vector3 pos = transform.position; pos.z = data.Player.viewPoint.position.z; transform.position = pos;
 		}
 	}
 	
@@ -247,7 +244,7 @@ public class PlayerC : MonoBehaviour {
 		if(playerAngle > 180) playerAngle = 360-playerAngle;
 		if(data.Player.option.onTheWay && playerAngle < 45 && data.Player.state.speed > data.Player.game.dethPow) StartCoroutine(breakDead());
 		else {
-			GameObject tmpO = (GameObject)Object.Instantiate(jumpDust , transform.position , Quaternion.identity);
+			Object.Instantiate(jumpDust , transform.position , Quaternion.identity);
 			Sounds.script.play("jumpDown" , transform.position);
 		}
 	}
@@ -404,9 +401,8 @@ public class PlayerC : MonoBehaviour {
 		shells[1].velocity = -eggBreakPow;
 		
 		eggBreak.transform.position = transform.position;
-		float angle = myShadow.eulerAngles.z;
-		Vector3 eea = eggBreak.transform.eulerAngles;
-		Vector3 tmpv12 = eea; tmpv12.z = angle; eggBreak.transform.eulerAngles = tmpv12;
+		Vector3 eggEuler = eggBreak.transform.eulerAngles;
+		eggEuler.z = myShadow.eulerAngles.z; eggBreak.transform.eulerAngles = eggEuler;
 		
 		eggBreak.SetActiveRecursively(true);
 		gameObject.SetActiveRecursively(false);
@@ -419,9 +415,8 @@ public class PlayerC : MonoBehaviour {
 		Sounds.script.play("inWater" , transform.position);
 		Acc.fixNowAcc(transform.position);
 		dropInWater.transform.position = new Vector3(Mathf.Sin(shadowRad)*5 , -Mathf.Cos(shadowRad)*5 , myShadow.position.z);
-		float angle = myShadow.eulerAngles.z;
 		Vector3 dropEuler = dropInWater.transform.eulerAngles;
-		Vector3 tmpv4 = dropEuler; tmpv4.z = angle; dropInWater.transform.eulerAngles = tmpv4;
+		dropEuler.z = myShadow.eulerAngles.z; dropInWater.transform.eulerAngles = dropEuler;
 		dropInWater.SetActiveRecursively(true);
 		yield return new WaitForEndOfFrame();
 		dropInWater.transform.localScale = Vector3.one;

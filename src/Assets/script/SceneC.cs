@@ -87,14 +87,9 @@ public class SceneC : MonoBehaviour
         iceTexBR = RECT.ini(new Rect(0.3f, 0.168f, 0.15f, 0.1f));
         if (1f * Screen.width / Screen.height != 1.3333334f)
         {
-            float num2;
-            float num3 = num2 = 6f * Screen.width / (2f * Screen.height);
-            Vector3 vector;
-            Vector3 vector2 = vector = mask.transform.localScale;
-            float num4;
-            vector2.x = num4 = num2;
-            Vector3 vector3;
-            mask.transform.localScale = vector3 = vector2;
+            Vector3 scale = mask.transform.localScale;
+            scale.x = 6f * Screen.width / (2f * Screen.height);
+            mask.transform.localScale = scale;
         }
         racePointX = racePointR.x;
         raceLineWidth = raceLineR.width * 0.856f;
@@ -248,26 +243,16 @@ public class SceneC : MonoBehaviour
             yield return new WaitForSeconds(2);
             if (data.Player.option.onTheWay == true)
             {
-                float num7;
-                Vector3 vector;
-                float num8;
-                Vector3 vector2;
                 while (helpRoot.transform.localPosition.y < 5)
                 {
                     yield return new WaitForEndOfFrame();
-                    float num = num7 = helpRoot.transform.localPosition.y + movement * Time.deltaTime;
-                    Vector3 vector3 = vector = helpRoot.transform.localPosition;
-                    vector3.y = num8 = num;
-                    helpRoot.transform.localPosition = vector2 = vector3;
+                    Vector3 pos = helpRoot.transform.localPosition;
+                    pos.y = helpRoot.transform.localPosition.y + movement * Time.deltaTime;
+                    helpRoot.transform.localPosition = pos;
                 }
-                int num2;
-                int num3 = num2 = 5;
-                Vector3 vector4;
-                Vector3 vector5 = vector4 = helpRoot.transform.localPosition;
-                float num9;
-                vector5.y = num9 = num3;
-                Vector3 vector6;
-                helpRoot.transform.localPosition = vector6 = vector5;
+                Vector3 hidden = helpRoot.transform.localPosition;
+                hidden.y = 5;
+                helpRoot.transform.localPosition = hidden;
                 helpRoot.SetActiveRecursively(false);
             }
         }
@@ -278,23 +263,13 @@ public class SceneC : MonoBehaviour
             while (helpRoot.transform.localPosition.y > 0)
             {
                 yield return new WaitForEndOfFrame();
-                float num4;
-                Vector3 vector7;
-                float num5;
-                Vector3 vector8;
-                float num6 = num4 = helpRoot.transform.localPosition.y - movement * Time.deltaTime;
-                Vector3 vector9 = vector7 = helpRoot.transform.localPosition;
-                vector9.y = num5 = num6;
-                helpRoot.transform.localPosition = vector8 = vector9;
+                Vector3 pos = helpRoot.transform.localPosition;
+                pos.y = helpRoot.transform.localPosition.y - movement * Time.deltaTime;
+                helpRoot.transform.localPosition = pos;
             }
-            int num10;
-            int num11 = num10 = 0;
-            Vector3 vector10;
-            Vector3 vector11 = vector10 = helpRoot.transform.localPosition;
-            float num12;
-            vector11.y = num12 = num11;
-            Vector3 vector12;
-            helpRoot.transform.localPosition = vector12 = vector11;
+            Vector3 shown = helpRoot.transform.localPosition;
+            shown.y = 0;
+            helpRoot.transform.localPosition = shown;
         }
     }
     

@@ -245,8 +245,7 @@ public class LM : MonoBehaviour
 		rotZ = Mathf.Floor((rotZ+snap/2)/snap) *snap;
 		
 		GameObject newObj = (GameObject)Instantiate(profabs[id],  new Vector3(0, 0, setZ),  Quaternion.identity);
-		float high = Mathf.Floor((float)(rotZ + 0.5f));
-		newObj.transform.eulerAngles = new Vector3(0, 0, high);
+		newObj.transform.eulerAngles = new Vector3(0, 0, Mathf.Floor(rotZ + 0.5f));
 		newObj.transform.parent = itemsRoot.transform;
 		
 		newObj.name = profabs[id].name;
