@@ -30,7 +30,7 @@ this.sunEyesT.parent.gameObject.animation.Play();
 {
 
      UnityEngine.Vector3 menuAngles = this.menuT.eulerAngles;
-     menuAngles.z = Acc.fixAngle * 57.29578f;
+     menuAngles.z = Acc.fixAngle * UnityEngine.Mathf.Rad2Deg;
      this.menuT.eulerAngles = menuAngles;
      UnityEngine.Vector3 dockAngles = this.dockT.eulerAngles;
      dockAngles.z = -this.menuT.eulerAngles.z;

@@ -73,7 +73,7 @@ script = ((Combo)( this.GetComponent("Combo") ));
 
 		
 
-         int am =(int)  UnityEngine.Mathf.Floor( (float) (data.Player.game.combo/10));
+         int am = data.Player.game.combo/10;
 
         if (am != this.keepCombo10)
         {
@@ -82,7 +82,7 @@ script = ((Combo)( this.GetComponent("Combo") ));
           
         
          
-         int ap =(int)  UnityEngine.Mathf.Floor((float) (data.Player.game.combo/50));
+         int ap = data.Player.game.combo/50;
          if (ap != this.keepCombo50)
          {
             this.keepCombo50=ap;

@@ -174,7 +174,7 @@ public class EditorC : MonoBehaviour {
 		data.Player.state.speed = Vector3.Distance(Vector3.zero, this.rigidbody.velocity);
 		if (data.Player.state.speed == 0) SceneC.script.fixPlayerPos();
 		Vector3 myRot = myShadow.eulerAngles;
-		myRot.z = (Mathf.PI - Mathf.Atan2(this.transform.position.x, this.transform.position.y)) * 57.29578f;
+		myRot.z = (Mathf.PI - Mathf.Atan2(this.transform.position.x, this.transform.position.y)) * Mathf.Rad2Deg;
 		myShadow.eulerAngles = myRot;
 		keyCtr();
 	}
@@ -445,7 +445,7 @@ public class EditorC : MonoBehaviour {
 	
 	public void rotaItem() {
 		if (!shiftOn) {
-			float angle = Mathf.Floor((Acc.nowAngle * 57.29578f - lastSelect.transform.eulerAngles.z + 2.5f) / 5) * 5;
+			float angle = Mathf.Floor((Acc.nowAngle * Mathf.Rad2Deg - lastSelect.transform.eulerAngles.z + 2.5f) / 5) * 5;
 			foreach (selectItem sl in allSL) {
 				Vector3 rot = sl.obj.transform.parent.eulerAngles;
 				rot.z = sl.obj.transform.parent.eulerAngles.z + angle;

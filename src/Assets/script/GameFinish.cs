@@ -54,7 +54,7 @@ public class GameFinish : MonoBehaviour {
 			}
 			else{
 				if(Input.GetMouseButtonUp(0))
-					checkTouchButton( (Vector2)Input.mousePosition);
+					checkTouchButton(Input.mousePosition);
 			}
 		}
 		

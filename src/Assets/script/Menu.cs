@@ -621,7 +621,7 @@ public class Menu : MonoBehaviour
 		if(waitForHideObj)
 		{//上一个菜单离开画面后归位 reset last menu when out of screen
 			Transform lastUIis = waitForHideObj;
-			while(Vector2.Distance((Vector2)waitForHideObj.position,(Vector2)cam.transform.position) < 1.5f)
+			while(Vector2.Distance(waitForHideObj.position,cam.transform.position) < 1.5f)
 			{
 				yield return new WaitForSeconds(0.5f);
 				if(lastUIis != waitForHideObj) yield break;

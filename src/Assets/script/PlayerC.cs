@@ -14,7 +14,6 @@ public class PlayerC : MonoBehaviour {
 	private Collider lastTrigger;
 	
 	public Animation anima;
-	private int ttttt;
 	public SkinnedMeshRenderer mat;
 	public Material norM, helM, wingM;
 	private float effectTime;
@@ -423,6 +422,4 @@ public class PlayerC : MonoBehaviour {
 		myShadow.gameObject.active = false;
 		gameObject.SetActiveRecursively(false);
 	}
-	
-	public virtual  void  Main (){}
 }

@@ -175,7 +175,7 @@ public class SceneC : MonoBehaviour
     {
         GUI.Box(raceLineR, "", raceLineS);
         GUI.Box(racePointR, "", racePointS);
-        if (LM.itemsRoot != null == true && data.Player.option.onTheWay == true) racePointR.x = racePointX + (LM.itemsRoot.transform.position.z - keepThisY) * racePointSpeed;
+        if (LM.itemsRoot != null && data.Player.option.onTheWay == true) racePointR.x = racePointX + (LM.itemsRoot.transform.position.z - keepThisY) * racePointSpeed;
     }
     
     public virtual void showMenu()
