@@ -13,7 +13,7 @@ public class SceneC : MonoBehaviour
     private float keyV;
     public MeshRenderer loading;
     private bool quitOn;
-    private float keepThisY;
+    private float keepItemsZ;
     
     private float racePointSpeed;
     
@@ -63,10 +63,10 @@ public class SceneC : MonoBehaviour
     public Material normalMask;
     //Use For Restart
     private double restartTime;
-    private Vector3 keepUserGravity;
+    private Vector3 keepUserVelocity;
     private bool pauseAnimaOn;
-    private bool setMon;
-    private bool CITon;
+    private bool setMusicOn;
+    private bool changeIceTexOn;
 
     public virtual void refreshShow(string score, string rate)
     {
@@ -148,8 +148,8 @@ public class SceneC : MonoBehaviour
     
     public virtual void FixedUpdate()
     {
-        float num = Acc.getToward();
-        Physics.gravity = new Vector3(-Mathf.Sin(num) * graPower, Mathf.Cos(num) * graPower, 0);
+        float toward = Acc.getToward();
+        Physics.gravity = new Vector3(-Mathf.Sin(toward) * graPower, Mathf.Cos(toward) * graPower, 0);
         if (Input.GetKeyDown(KeyCode.Escape)) Application.Quit();
     }
     
@@ -175,7 +175,7 @@ public class SceneC : MonoBehaviour
     {
         GUI.Box(raceLineR, "", raceLineS);
         GUI.Box(racePointR, "", racePointS);
-        if (LM.itemsRoot != null && data.Player.option.onTheWay == true) racePointR.x = racePointX + (LM.itemsRoot.transform.position.z - keepThisY) * racePointSpeed;
+        if (LM.itemsRoot != null && data.Player.option.onTheWay == true) racePointR.x = racePointX + (LM.itemsRoot.transform.position.z - keepItemsZ) * racePointSpeed;
     }
     
     public virtual void showMenu()
@@ -201,8 +201,8 @@ public class SceneC : MonoBehaviour
         StartCoroutine_Auto(helpShow(false));
         showMenuGUI = data.Player.option.onTheWay = true;
         racePointSpeed = 1f / data.Player.level.lapLen * raceLineWidth;
-        keepThisY = LM.itemsRoot.transform.position.z;
-        var num = Screen.height * 0.3f;
+        keepItemsZ = LM.itemsRoot.transform.position.z;
+        var speed = Screen.height * 0.3f;
         ruleDockR = ruleShowR;
         ruleDockR.y = ruleDockR.y - 0.2f * Screen.height;
         menuDockR = menuHideR;
@@ -210,7 +210,7 @@ public class SceneC : MonoBehaviour
         while (ruleDockR.y < 0)
         {
             yield return new WaitForEndOfFrame();
-            var movespeed = num * Time.deltaTime;
+            var movespeed = speed * Time.deltaTime;
             ruleDockR.y = ruleDockR.y + movespeed;
             menuDockR.y = menuDockR.y - movespeed;
         }
@@ -223,11 +223,11 @@ public class SceneC : MonoBehaviour
     {
         data.script.AdMobShow(true, false);
         data.Player.option.onTheWay = false;
-        var num = Screen.height * 0.3f;
-        var num2 = -0.2f * Screen.height;
-        while (ruleDockR.y > num2)
+        var speed = Screen.height * 0.3f;
+        var hideY = -0.2f * Screen.height;
+        while (ruleDockR.y > hideY)
         {
-            var movespeed = num * Time.deltaTime;
+            var movespeed = speed * Time.deltaTime;
             ruleDockR.y = ruleDockR.y - movespeed;
             menuDockR.y = menuDockR.y + movespeed;
             yield return new WaitForEndOfFrame();
@@ -279,7 +279,7 @@ public class SceneC : MonoBehaviour
         StartCoroutine_Auto(helpShow(true));
         data.Player.option.onTheWay = false;
         restartTime = Time.time;
-        var callTc = restartTime;
+        var callTime = restartTime;
         showMenuGUI = false;
         racePointR.x = racePointX;
         refreshShow("0", "0");
@@ -291,14 +291,14 @@ public class SceneC : MonoBehaviour
         Color setColor = new Color(0.5f, 0.5f, 0.5f, 0);
         while (setColor.a < 0.58f)
         {
-            if (callTc != restartTime) yield break;
+            if (callTime != restartTime) yield break;
             setColor.a = setColor.a + 3.8f * Time.deltaTime;
             mask.materials[1].SetColor("_TintColor", setColor);
             yield return new WaitForEndOfFrame();
         }
         while (setColor.a > 0)
         {
-            if (callTc != restartTime) yield break;
+            if (callTime != restartTime) yield break;
             setColor.a = setColor.a - 3.8f * Time.deltaTime;
             mask.materials[1].SetColor("_TintColor", setColor);
             yield return new WaitForEndOfFrame();
@@ -328,7 +328,7 @@ public class SceneC : MonoBehaviour
         {
             data.script.AdMobShow(true, false);
             data.Player.option.pause = state;
-            keepUserGravity = data.Player.transform.rigidbody.velocity;
+            keepUserVelocity = data.Player.transform.rigidbody.velocity;
             data.Player.transform.rigidbody.isKinematic = true;
             while (data.Player.option.pause == true && menuDockR.y > menuShowR.y)
             {
@@ -347,7 +347,7 @@ public class SceneC : MonoBehaviour
             data.script.AdMobShow(false, false);
             menuDockR = menuHideR;
             data.Player.transform.rigidbody.isKinematic = false;
-            data.Player.transform.rigidbody.velocity = keepUserGravity;
+            data.Player.transform.rigidbody.velocity = keepUserVelocity;
             data.Player.option.pause = state;
         }
         pauseAnimaOn = false;
@@ -355,12 +355,12 @@ public class SceneC : MonoBehaviour
     
     public virtual IEnumerator setMusic()
     {
-        if (setMon == false)
+        if (setMusicOn == false)
         {
-            setMon = true;
+            setMusicOn = true;
             var keepRect = musicBR;
-            var num = keepRect.y - 0.05f * Screen.height;
-            while (musicBR.y > num)
+            var downY = keepRect.y - 0.05f * Screen.height;
+            while (musicBR.y > downY)
             {
                 musicBR.y = musicBR.y - Time.deltaTime * Screen.height;
                 yield return new WaitForEndOfFrame();
@@ -381,7 +381,7 @@ public class SceneC : MonoBehaviour
                 data.Player.option.music = true;
                 BGAudio.Play();
             }
-            setMon = false;
+            setMusicOn = false;
             Game.save();
         }
     }
@@ -402,12 +402,12 @@ public class SceneC : MonoBehaviour
     
     public virtual IEnumerator changeIceTex()
     {
-        if (CITon == false)
+        if (changeIceTexOn == false)
         {
-            CITon = true;
+            changeIceTexOn = true;
             var keepRect = iceTexBR;
-            var num = keepRect.y - 0.05f * Screen.height;
-            while (iceTexBR.y > num)
+            var downY = keepRect.y - 0.05f * Screen.height;
+            while (iceTexBR.y > downY)
             {
                 iceTexBR.y = iceTexBR.y - Time.deltaTime * Screen.height;
                 yield return new WaitForEndOfFrame();
@@ -419,7 +419,7 @@ public class SceneC : MonoBehaviour
             }
             iceTexBR = keepRect;
             LM.script.changeIceTex();
-            CITon = false;
+            changeIceTexOn = false;
             Game.save();
         }
     }
