@@ -73,20 +73,20 @@ script = ((Combo)( this.GetComponent("Combo") ));
 
 		
 
-         int am = data.Player.game.combo/10;
+         int tens = data.Player.game.combo/10;
 
-        if (am != this.keepCombo10)
+        if (tens != this.keepCombo10)
         {
-         this.keepCombo10=am;
+         this.keepCombo10=tens;
           Sounds.script.play("combo10", data.Player.transform.position);
           
         
          
-         int ap = data.Player.game.combo/50;
-         if (ap != this.keepCombo50)
+         int fifties = data.Player.game.combo/50;
+         if (fifties != this.keepCombo50)
          {
-            this.keepCombo50=ap;
-            if (ap != 0)
+            this.keepCombo50=fifties;
+            if (fifties != 0)
             {
             
             this.bubbleT.text=this.comboNowT.text;

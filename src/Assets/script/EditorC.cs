@@ -186,9 +186,9 @@ public class EditorC : MonoBehaviour {
 		v.z = 0;
 		this.rigidbody.velocity = v;
 		
-		Vector3 posVelocity = this.transform.position;
-		posVelocity.z = data.Player.viewPoint.position.z;
-		this.transform.position = posVelocity;
+		Vector3 pos = this.transform.position;
+		pos.z = data.Player.viewPoint.position.z;
+		this.transform.position = pos;
 	}
 	
 	

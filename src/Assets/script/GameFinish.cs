@@ -220,13 +220,13 @@ public class GameFinish : MonoBehaviour {
 			passOn = true;
 	}
 	public virtual string getWeekDay(int m , int d){
-		int yy=20;    //2000年
-		int mm=30;   //2030年
+		int century=20;    //2000年
+		int year=30;   //2030年
 		if(m<3){
 		    m+= 12;
-		    mm-=1;
+		    year-=1;
 		}
-		int w = (int)((mm+Mathf.Floor(mm/4)+Mathf.Floor(yy/4)-2*yy+Mathf.Floor((26*(m+1))/10) +d-1) % 7);
+		int w = (int)((year+Mathf.Floor(year/4)+Mathf.Floor(century/4)-2*century+Mathf.Floor((26*(m+1))/10) +d-1) % 7);
 		if(w<0) w+=7;
 		return dayS[w];
 	}
@@ -247,7 +247,7 @@ public class GameFinish : MonoBehaviour {
 	public virtual void gameRestart(){
 		if(lastSelect != 1){
 			lastSelect = 1;
-			StartCoroutine(selectB(lastSelect));
+			StartCoroutine(selectButton(lastSelect));
 		}
 		else
 			SceneC.script.StartCoroutine(SceneC.script.gameRestart());
@@ -255,7 +255,7 @@ public class GameFinish : MonoBehaviour {
 	public virtual void nextLevel(){
 		if(lastSelect != 2){
 			lastSelect = 2;
-			StartCoroutine(selectB(lastSelect));
+			StartCoroutine(selectButton(lastSelect));
 		}
 		else{
 			if(passOn && data.Player.game.star > 0){
@@ -271,7 +271,7 @@ public class GameFinish : MonoBehaviour {
 	public virtual IEnumerator Quit(){
 		if(lastSelect != 0){
 			lastSelect = 0;
-			StartCoroutine(selectB(lastSelect));
+			StartCoroutine(selectButton(lastSelect));
 		}
 		else{
 			yield return resetButtonScale();
@@ -279,7 +279,7 @@ public class GameFinish : MonoBehaviour {
 			SceneC.script.StartCoroutine(SceneC.script.Quit());
 		}
 	}
-	public virtual IEnumerator selectB(int x){
+	public virtual IEnumerator selectButton(int x){
 		Sounds.script.play("jump",transform.position);
 		yield return resetButtonScale();
 		button[x].localScale = Vector3.one*1.18f;

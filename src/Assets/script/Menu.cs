@@ -105,9 +105,9 @@ public class Menu : MonoBehaviour
 	public IEnumerator Start()
 	{
 		if((1.0f * Screen.width / Screen.height)!=1.33333334f){
-			Vector3 b = mask.transform.localScale;
-			b.x = 3f*Screen.width/(2f*Screen.height);
-			mask.transform.localScale = b;
+			Vector3 scale = mask.transform.localScale;
+			scale.x = 3f*Screen.width/(2f*Screen.height);
+			mask.transform.localScale = scale;
 		}
 		yield return typeof(WaitForEndOfFrame);
 		loading.gameObject.active = false;
@@ -320,7 +320,7 @@ public class Menu : MonoBehaviour
 		{
 			obj.gameObject.SetActiveRecursively(true);
 			Transform keepUI = lastUI;
-			var goto2 = obj.localPosition.x;
+			var gotoX = obj.localPosition.x;
 			var speed = 2.8f;
 			if(dis>0) 
 			{
@@ -329,15 +329,15 @@ public class Menu : MonoBehaviour
 					penguinGoto = null;
 					selectMenu = null;
 					//由右到左 move form right to left
-					goto2 += movement;
-					while(obj.localPosition.x < goto2){
+					gotoX += movement;
+					while(obj.localPosition.x < gotoX){
 						yield return new WaitForEndOfFrame();
 						Vector3 x = obj.localPosition;
 						x.x = obj.localPosition.x + Time.deltaTime*speed;
 						obj.localPosition = x;
 					}
 					Vector3 g = obj.localPosition;
-					g.x = goto2;
+					g.x = gotoX;
 					obj.localPosition = g;
 				}
 				if(obj.localPosition.x > pos)
@@ -354,15 +354,15 @@ public class Menu : MonoBehaviour
 					penguinGoto = null;
 					selectMenu = null;
 					//由左到右 move from left to right
-					goto2 -= movement;
-					while(obj.localPosition.x > goto2){
+					gotoX -= movement;
+					while(obj.localPosition.x > gotoX){
 						yield return new WaitForEndOfFrame();
 						Vector3 r = obj.localPosition;
 						r.x = obj.localPosition.x - Time.deltaTime*speed;
 						obj.localPosition = r;
 					}
 					Vector3 e = obj.localPosition;
-					e.x = goto2;
+					e.x = gotoX;
 					obj.localPosition = e;
 				}
 				if(obj.localPosition.x < imin)
@@ -880,34 +880,34 @@ public class Menu : MonoBehaviour
             {
                 for (var l = 0; l < 4; l++)
                 {
-                    GameObject loaDay = null;
+                    GameObject loadDay = null;
                     var score = 0;
                     if (i >= dayList.Length) break;
                     if (i > 0)
                     {
-                        loaDay = Instantiate(day, day.transform.position, day.transform.rotation) as GameObject;
-                        loaDay.name = day.name;
-                        loaDay.transform.parent = otherDays.transform;
-                        var x1 = (loaDay.transform.localPosition.x + (j / 3 + l) * daydis);
-                        loaDay.transform.localPosition = new Vector3(x1, loaDay.transform.localPosition.y, loaDay.transform.localPosition.z);
-                        var z1 = (loaDay.transform.localPosition.y - k * daydis);
-                        loaDay.transform.localPosition = new Vector3(loaDay.transform.localPosition.x, z1, loaDay.transform.localPosition.z);
+                        loadDay = Instantiate(day, day.transform.position, day.transform.rotation) as GameObject;
+                        loadDay.name = day.name;
+                        loadDay.transform.parent = otherDays.transform;
+                        var x1 = (loadDay.transform.localPosition.x + (j / 3 + l) * daydis);
+                        loadDay.transform.localPosition = new Vector3(x1, loadDay.transform.localPosition.y, loadDay.transform.localPosition.z);
+                        var y1 = (loadDay.transform.localPosition.y - k * daydis);
+                        loadDay.transform.localPosition = new Vector3(loadDay.transform.localPosition.x, y1, loadDay.transform.localPosition.z);
                     }
                     else
-                        loaDay = day;
+                        loadDay = day;
                     if (!dayList[i].@lock && dayList[i].info.star > 0)
                     {
                         score = (dayList[i].info.length - dayList[i].info.sLen) / data.LevelPlus;
                         if (dayList[i].info.star > 2) score++;
                     }
                     if (data.test)
-                        setDayInfo(loaDay, dayList[i].day, dayList[i].info.star, score, false);
+                        setDayInfo(loadDay, dayList[i].day, dayList[i].info.star, score, false);
                     else
-                        setDayInfo(loaDay, dayList[i].day, dayList[i].info.star, score, dayList[i].@lock);
-                    allDays.Push(loaDay);
-                    var dis = Mathf.Abs(loaDay.transform.position.x - UI_level.transform.position.x);
+                        setDayInfo(loadDay, dayList[i].day, dayList[i].info.star, score, dayList[i].@lock);
+                    allDays.Push(loadDay);
+                    var dis = Mathf.Abs(loadDay.transform.position.x - UI_level.transform.position.x);
                     if (dis > 0.8f)
-                        loaDay.SetActiveRecursively(false);
+                        loadDay.SetActiveRecursively(false);
                     i++;
                 }
             }

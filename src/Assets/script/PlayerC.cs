@@ -21,7 +21,7 @@ public class PlayerC : MonoBehaviour {
 	private Vector3 lastVelocity;
 	public float downPowR = 0.9F;
 	public GameObject iceBreak;
-	private float pushRage = 18.0F;
+	private float pushPow = 18.0F;
 	public GameObject eggBreak;
 	public Rigidbody[] shells;
 	public GameObject dropInWater;
@@ -292,7 +292,7 @@ public class PlayerC : MonoBehaviour {
 			Destroy(obj.collider);
 			obj.animation.Play("explode");
 			Sounds.script.play("frogExplode" , transform.position);
-			Vector3 pushDir = new Vector3 (pushRage*Mathf.Cos(shadowRad) , pushRage*Mathf.Sin(shadowRad) , 0);
+			Vector3 pushDir = new Vector3 (pushPow*Mathf.Cos(shadowRad) , pushPow*Mathf.Sin(shadowRad) , 0);
 			if(!string.IsNullOrEmpty(data.Player.state.item)) pushDir *= 3;
 			float dAngle = myShadow.eulerAngles.z - obj.parent.eulerAngles.z;
 			if(dAngle < 180 && dAngle > 0) rigidbody.velocity = pushDir;

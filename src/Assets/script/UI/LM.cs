@@ -149,14 +149,14 @@ public class LM : MonoBehaviour
 			
 			unit u = data.Units[createNumber];
 			item newItem = null;
-			int createSpead = Random.Range(0, 2); //右か左か
+			int createSide = Random.Range(0, 2); //右か左か
 			
 
 			foreach(item p in u.items)
 			{
 				newItem = Items.clon(p);
 				newItem.pos += pos;
-				if(createSpead == 0)
+				if(createSide == 0)
 					newItem.rot = newItem.rot+rot;
 				else 
 					newItem.rot = -newItem.rot+rot;
