@@ -172,6 +172,7 @@ namespace UnityEngine
 		public static float Pow(float f, float p) => (float)System.Math.Pow(f, p);
 		public static float Min(float a, float b) => a < b ? a : b;
 		public static float Max(float a, float b) => a > b ? a : b;
+		public static int Max(int a, int b) => a > b ? a : b;
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static float Repeat(float t, float length) => t - Floor(t / length) * length;
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0, 1);

@@ -3,6 +3,7 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -135,6 +136,18 @@ public class EditorTests : Play
 		Assert.Contains("tree", Pieces());
 		Assert.Contains("scene: Editor", Do("click Editor"));
 		Assert.True(Shown("1.02"));
+	}
+
+	[Fact]
+	public async Task E5_Play_lays_a_unit_whose_pieces_stand_at_the_penguin_s_spot_to_the_day_s_length()
+	{
+		Start(); OpenEditor();
+		Do("wait 3", "key Escape", "click Clear", "click coin", "key Escape", "click coin", "key Escape", "click Save");
+		Assert.All(File.ReadAllLines(Unit("1.01")), l => Assert.StartsWith("-3 ", l));
+		Task<string> play = Task.Run(() => Do("click Play"));
+		if (await Task.WhenAny(play, Task.Delay(5000)) != play) P.level.length = 0; // a hang: ends the laying loop
+		await play;
+		Assert.Equal(112, P.level.lapLen); // a coin pair every 3 m to day 01.01's 100, and 10 for the gates
 	}
 
 	[Fact]

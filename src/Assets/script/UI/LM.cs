@@ -171,7 +171,7 @@ public class LM : MonoBehaviour
 				}
 			}
 			
-			pos = newItem.pos + 3;
+			pos = Mathf.Max(newItem.pos, pos) + 3;
 			rot = newItem.rot;
 			
 			data.Player.level.scoreSum += u.star;
