@@ -205,6 +205,21 @@ public class GameTests : Play
 	}
 
 	[Fact]
+	public void G8_back_to_the_menu_while_the_pause_menu_still_slides_in()
+	{
+		Start();
+		OpenDay();
+		Do("wait 3");
+		host.Settle = 0;
+		Do("click pauseBS", "wait 0.03");
+		GUI.Click(new Vector2(508, 580)); // the back button's top, the part already on screen
+		Engine.Frame();
+		host.Settle = 1;
+		Do("wait 2");
+		Assert.Equal("Menu", Engine.scene);
+	}
+
+	[Fact]
 	public void G9_finish_shows_the_result_saves_the_record_and_offers_quit_restart_next()
 	{
 		Day(Short, Coins(0, 10));

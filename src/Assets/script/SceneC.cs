@@ -114,6 +114,7 @@ public class SceneC : MonoBehaviour
         if (quitOn == true) yield break;
         quitOn = true;
         loading.gameObject.active = true;
+        while (pauseAnimaOn == true) yield return new WaitForEndOfFrame();
         data.Player.option.pause = true;
         pauseGame();
         while (data.Player.option.pause == true) yield return new WaitForEndOfFrame();
