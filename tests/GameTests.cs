@@ -182,6 +182,7 @@ public class GameTests : Play
 		Start();
 		OpenDay();
 		Do("wait 3");
+		Assert.Equal(3, Count(Do("key Escape", "key Escape", "key Escape"), "Application.Quit"));
 		Assert.Contains("sound: menuOpen", Do("click pauseBS"));
 		Assert.True(P.option.pause);
 		float z = RootZ;

@@ -151,6 +151,10 @@ public class SceneC : MonoBehaviour
     {
         float toward = Acc.getToward();
         Physics.gravity = new Vector3(-Mathf.Sin(toward) * graPower, Mathf.Cos(toward) * graPower, 0);
+    }
+    
+    public virtual void Update()
+    {
         if (Input.GetKeyDown(KeyCode.Escape)) Application.Quit();
     }
     
