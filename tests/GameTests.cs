@@ -177,6 +177,17 @@ public class GameTests : Play
 	}
 
 	[Fact]
+	public void G7_the_spring_s_throw_ending_leaves_a_wing_jump_begun_during_it_to_its_own_end()
+	{
+		Go("0 2 0 -4.5\n6 6 0 -4.5\n" + Coins(30, 1));
+		host.Settle = 0;
+		for (int i = 0; i < 200 && !Do("wait 0.03").Contains("sound: spring"); i++) { }
+		Do("wait 0.1", "press Space", "wait 0.27");
+		Assert.Equal("wing", P.state.item);
+		Assert.False(PlayerC.script.rigidbody.useGravity, "the wing jump still pushes");
+	}
+
+	[Fact]
 	public void G8_pause_menu_and_the_running_buttons()
 	{
 		Start();

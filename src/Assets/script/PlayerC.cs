@@ -17,6 +17,7 @@ public class PlayerC : MonoBehaviour {
 	public SkinnedMeshRenderer mat;
 	public Material norM, helM, wingM;
 	private float effectTime;
+	private double stopTime;
 	public GameObject jumpDust;
 	private Vector3 lastVelocity;
 	public float downPowR = 0.9F;
@@ -148,7 +149,7 @@ public class PlayerC : MonoBehaviour {
 		}
 		else yield break;
 		
-		double stopTime = data.Player.jump.time + Time.time;
+		stopTime = data.Player.jump.time + Time.time;
 		double keepStopTime = stopTime;
 		
 		rigidbody.useGravity = false;
@@ -162,7 +163,7 @@ public class PlayerC : MonoBehaviour {
 				yield return new WaitForEndOfFrame();
 			}
 		} else {
-			while (Time.time < stopTime) {
+			while (Time.time < keepStopTime) {
 				rigidbody.AddForce(jumpPower*Time.deltaTime);
 				yield return new WaitForEndOfFrame();
 			}
