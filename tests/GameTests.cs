@@ -66,6 +66,23 @@ public class GameTests : Play
 	}
 
 	[Fact]
+	public void G1_each_unit_turns_the_course_by_its_angle_either_way_also_below_zero()
+	{
+		Day("step 0\ndifficult 1\nlength 300\nspeed 8", "0 0 30 -4.5");
+		Start();
+		OpenDay();
+		var rot = new SortedDictionary<float, float>(); // a unit's coin, by its place, at its angle
+		for (int i = 0; i < 45 && !P.option.finish; i++)
+		{
+			Do("wait 1");
+			foreach (GameObject g in Engine.objects.Where(g => g.name == "coin" && g.tag != "Coin" && Under(g.transform)))
+				rot.TryAdd(g.transform.localPosition.z, g.transform.eulerAngles.z);
+		}
+		var turns = rot.Values.Zip(rot.Values.Skip(1), (a, b) => (float)System.Math.Round(Mathf.Repeat(b - a, 360)));
+		Assert.Equal(new float[] { 30, 330 }, turns.Distinct().OrderBy(t => t));
+	}
+
+	[Fact]
 	public void G2_course_moves_toward_the_penguin_pieces_come_and_go_and_the_floor_scrolls()
 	{
 		Start();

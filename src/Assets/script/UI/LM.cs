@@ -139,7 +139,7 @@ public class LM : MonoBehaviour
 		while(pos < data.Player.level.length)
 		{
 			int snap = 30; 
-			rot = (int)(Mathf.Floor((rot+snap/2)/snap) *snap);
+			rot = (int)(Mathf.Floor((rot+snap/2)/(float)snap) *snap);
 			ri = Random.Range(0, allCreate.length);
 			int createNumber = (int)allCreate[ri];
 			if(allCreate.length>1) 
