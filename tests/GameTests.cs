@@ -109,6 +109,21 @@ public class GameTests : Play
 	}
 
 	[Fact]
+	public void G2_pieces_that_go_behind_together_go_in_the_same_frame()
+	{
+		Go("10 3 180 -4.5\n10 3 180 -4.5\n" + Coins(20, 1)); // two trees side by side on the roof
+		host.Settle = 0;
+		var trees = new List<int>(); // on the course, frame by frame
+		for (int i = 0; i < 300 && !P.option.finish; i++)
+		{
+			Do("wait 0.03");
+			trees.Add(Engine.objects.Count(g => g.name == "tree" && g.tag != "Block" && Under(g.transform)));
+		}
+		Assert.Contains(2, trees);
+		Assert.DoesNotContain(1, trees);
+	}
+
+	[Fact]
 	public void G3_space_or_a_touch_jumps_from_where_it_rests_in_the_air_only_with_the_wing_and_tilt_turns_gravity()
 	{
 		Start();

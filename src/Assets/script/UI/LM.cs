@@ -358,7 +358,7 @@ public class LM : MonoBehaviour
 							}
 							
 							StartCoroutine( delayDestroy(item) );
-							allItems.RemoveAt(i);//配列削除
+							allItems.RemoveAt(i--);//配列削除
 						}
 					}
 					else
@@ -366,7 +366,7 @@ public class LM : MonoBehaviour
 						if(item.transform.position.z < del.position.z)
 						{
 							Destroy(item);
-							allItems.RemoveAt(i);//配列削除
+							allItems.RemoveAt(i--);//配列削除
 						}
 					}
 				}
@@ -375,7 +375,7 @@ public class LM : MonoBehaviour
 			}
 			else //もしなかったら
 			{
-				allItems.RemoveAt(i);//配列削除
+				allItems.RemoveAt(i--);//配列削除
 			}
 			
 			i++;
