@@ -111,13 +111,14 @@ public class MenuTests : Play
 	{
 		Start();
 		string main = Do("tap More", "tap More", "tap Logo", "tap Logo");
-		Assert.Equal(2, Count(main, "open web: https://pinewood.example/MoreGames"));
+		Assert.Equal(1, Count(main, "open web: https://pinewood.example/MoreGames"));
+		Assert.Equal(1, Count(main, "open web: https://pinewood.example/spin-penguin"));
 		string option = Do("tap Option", "tap Option", "tap Review", "tap Review", "tap Feedback", "tap Feedback",
 			"tap Mail", "tap Mail", "tap Help", "tap Help");
 		Assert.Contains("open url: https://pinewood.example/spin-penguin/review", option);
 		Assert.Contains("mail compose: to 'feedback@pinewood.example', subject 'Spin Penguin Feedback'", option);
 		Assert.Contains("mail compose: to '', subject 'I have a funny iPhone/Android game for you!'", option);
-		Assert.Contains("open web: https://pinewood.example/MoreGames", option);
+		Assert.Contains("open web: https://pinewood.example/spin-penguin/tutorial", option);
 	}
 
 	[Fact]

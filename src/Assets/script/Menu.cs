@@ -470,8 +470,10 @@ public class Menu : MonoBehaviour
 				ToolBinding.openWeb(data.web + "/MoreGames");
 				break;
 			case "Help":
+				ToolBinding.openWeb(data.web + "/spin-penguin/tutorial");
+				break;
 			case "Logo":
-				ToolBinding.openWeb(data.web + "/MoreGames");
+				ToolBinding.openWeb(data.web + "/spin-penguin");
 				break;
 			case "Reset":
 				StartCoroutine(resetGame(obj));
