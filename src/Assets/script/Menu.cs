@@ -232,6 +232,7 @@ public class Menu : MonoBehaviour
 		if(canMove)
 		{
 			nowAnima = "walk";
+			actionTime = Time.time;
 			if(speedPenguin > speed)
 			{
 				speedPenguin -= 0.28f*Time.deltaTime;
