@@ -367,8 +367,8 @@ public class Host
 			{
 			case "tap": Tap(arg); break;
 			case "slide":
-				Input.mousePosition = Centre; Input.Press(KeyCode.Mouse0); Engine.Frame();
-				Input.mousePosition = Centre + new Vector3(F(a, 0), 0, 0); Input.Release(KeyCode.Mouse0); Engine.Frame();
+				{ float dx = F(a, 0); Input.mousePosition = Centre; Input.Press(KeyCode.Mouse0); Engine.Frame();
+				Input.mousePosition = Centre + new Vector3(dx, 0, 0); Input.Release(KeyCode.Mouse0); Engine.Frame(); }
 				break;
 			case "click": Click(arg); break;
 			case "key": { KeyCode k = Key(arg); Input.Press(k); Engine.Frame(); Input.Release(k); Engine.Frame(); break; }

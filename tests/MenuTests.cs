@@ -36,6 +36,8 @@ public class MenuTests : Play
 		Assert.Contains("star: 0/9", next);
 		Assert.True(GameObject.Find("arrows/R") && !GameObject.Find("arrows/L"), "more pages to the left only");
 		Assert.Contains("month: 1", Do("slide 400"));
+		Assert.Contains("bad argument", Do("slide")); // no distance: nothing held after it
+		Assert.Contains("title: Spin Penguin", Do("tap Back"));
 	}
 
 	[Fact]
